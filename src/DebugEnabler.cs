@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DebugEnabler : MonoBehaviour
+{
+	void Awake()
+	{
+		gameObject.SetActive( false );
+	}
+}
