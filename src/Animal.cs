@@ -80,6 +80,7 @@ public class Animal : MonoBehaviour
     private bool cached_rndAnimOrder;
 
     public bool IsTappable { get { return myCollider != null && myCollider.enabled; } }
+    public enum StateType { IdleRun }
 
 	void Awake()
     {

@@ -54,7 +54,7 @@ public class BackSplitSounds : MonoBehaviour
         for (int i = sounds; i < soundSources.Count; ++i)
             soundSources[i].audioSource.Stop();
 
-        for (int i = sounds; i < sounds; i++)
+        for (int i = 0; i < sounds; i++)
         {
             PlaySound(i);
         }

@@ -234,7 +234,7 @@ public class CardData : MonoBehaviour
     }
 
     private int lastCachedPuzzleOpen = -1;
-    public void SetMesh(bool isPuzzleMesh, bool alwaysBuildLockMesh = false)
+    public void SetMesh(bool isPuzzleMesh = false, bool alwaysBuildLockMesh = false)
     {
         if (isPuzzleMesh)
         {

@@ -305,7 +305,7 @@ public class CardsTabletController : MonoBehaviour
         PlayerPrefs.SetInt("AdditionalWait", cachedSceneID);
         PlayerPrefs.Save();
         Singleton<PlayerInfo>.Instance.isParentUnlocked = true;
-        if (!Singleton<CommercialController>.Instance.ShowRewardVideo(RewardedSucceded))
+        if (!Singleton<CommercialController>.Instance.ShowRewardVideo(isWatched => RewardedSucceded(isWatched)))
         {
             PopUp popUp = Singleton<PopUpController>.Instance.ShowPopUp("ErrorPopUp", true);
             popUp.closeCallback = ShowRewardMenu;

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks the debug sound buttons, which GameMenu.ReloadAllSounds locks while sounds reload.
+public class SoundDebugEnabler : MonoBehaviour
+{
+}
