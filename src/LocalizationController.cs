@@ -26,7 +26,7 @@ public class LocalizationController : Singleton<LocalizationController>
         {
             int eq = line.IndexOf('=');
             if (eq > 0)
-                strings[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
+                strings[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).TrimEnd('\r').Replace("\\n", "\n");
         }
     }
 

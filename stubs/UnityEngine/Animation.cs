@@ -122,7 +122,7 @@ namespace UnityEngine
         }
     }
 
-    // One layer. A set trigger (oldest first) moves to the state of its name on the next update, through a
+    // One layer. A set trigger (oldest first, but see TakeTrigger) moves to the state of its name on the next update, through a
     // transition of TransitionTime; a finished non-looping state goes back to the first state the same way.
     public class Animator : Behaviour
     {
@@ -269,8 +269,12 @@ namespace UnityEngine
                 s.clip.SendEvents(gameObject, from, run.time, s.loop);
         }
 
+        // Out of an action, the first (idle) state's trigger goes first: the game sets it to fall back between actions.
         int TakeTrigger()
         {
+            int idle = StringToHash(built.states[0].name);
+            if (current.state != 0 && triggers.Remove(idle))
+                return 0;
             for (int i = 0; i < triggers.Count; i++)
             {
                 int state = built.states.FindIndex(s => StringToHash(s.name) == triggers[i]);
