@@ -8,8 +8,8 @@ public static partial class Scenes
 {
     static partial void BuildCow()
     {
-        Animals1.Level("1_Cow", new Color(0.6f, 0.85f, 0.5f));
-        Cow cow = Animals1.Animal<Cow>("Cow", 0f, -0.2f, 0f, 3f, 2f,
+        AnimalLevel("1_Cow", new Color(0.6f, 0.85f, 0.5f));
+        Cow cow = NewAnimal<Cow>("Cow", 0f, -0.2f, 0f, 3f, 2f,
             Build.S("Idle").Loop().With(new CowIdle()),
             Build.S("Idle2", 2f).On(0.5f, "LeaveHeadCowZone"),
             Build.S("Action1", 2f),
@@ -18,7 +18,7 @@ public static partial class Scenes
         float[] flyX = { -1f, 0.4f, 1.2f };
         for (int i = 0; i < flyX.Length; i++)
         {
-            Animal fly = Animals1.Animal<Animal>("Fly" + (i + 1), flyX[i], 1.2f, -0.5f, 0.3f, 0.3f,
+            Animal fly = NewAnimal<Animal>("Fly" + (i + 1), flyX[i], 1.2f, -0.5f, 0.3f, 0.3f,
                 Build.S("Idle").Loop(), Build.S("Flying").Loop(), Build.S("Landing", 0.5f));
             Build.Set(fly, "meshName", "Fly");
             Build.Add<ElephanFlyMove>(fly.gameObject, "cow", cow);
@@ -30,9 +30,9 @@ public static partial class Scenes
 
     static partial void BuildPig()
     {
-        Animals1.Level("2_Pig", new Color(0.75f, 0.65f, 0.45f));
+        AnimalLevel("2_Pig", new Color(0.75f, 0.65f, 0.45f));
         TouchLocalController touch = Build.Add<TouchLocalController>(Build.Go("TouchLocal"));
-        Pig pig = Animals1.Animal<Pig>("Pig", 0f, -0.5f, 0f, 3f, 2.2f,
+        Pig pig = NewAnimal<Pig>("Pig", 0f, -0.5f, 0f, 3f, 2.2f,
             Build.S("Idle").Loop(),
             Build.S("Action1", 1.5f).On(0.3f, "SpawnParticle").With(new Animals1.ExitTo { next = "Action1Freeze" }),
             Build.S("Action1Freeze").Loop().NoParameter(),
@@ -49,24 +49,24 @@ public static partial class Scenes
 
     static partial void BuildCrocodile()
     {
-        Animals1.Level("3_Crocodile", new Color(0.5f, 0.75f, 0.9f));
+        AnimalLevel("3_Crocodile", new Color(0.5f, 0.75f, 0.9f));
         TouchLocalController touch = Build.Add<TouchLocalController>(Build.Go("TouchLocal"));
         FishPool pool = Build.Add<FishPool>(Build.Go("FishPool"));
         Water2D water = Animals1.Water<Water2D>("Water", 0f, -0.4f);
         Build.Set(Animals1.Water<Water2DBack>("WaterBack", -7f, 0.5f), "frontWater", water, "shiftAgainstFrontWater", 0.15f);
-        Crocodile croc = Animals1.Animal<Crocodile>("Crocodile", -1.7f, -0.73f, 0f, 3f, 1f,
+        Crocodile croc = NewAnimal<Crocodile>("Crocodile", -1.7f, -0.73f, 0f, 3f, 1f,
             Build.S("Idle").Loop(),
             Build.S("Action0", 3f).On(0.2f, "SpawnParticle"),
             Build.S("Action1", 2f),
             Build.S("Action2", 2f));
         croc.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
-        Duck duck = Animals1.Animal<Duck>("Duck", 1f, -0.55f, 0f, 0.8f, 0.8f,
+        Duck duck = NewAnimal<Duck>("Duck", 1f, -0.55f, 0f, 0.8f, 0.8f,
             Build.S("Idle").Loop(), Build.S("Action1", 1.5f), Build.S("Action2", 1.5f), Build.S("Action3", 2f));
         duck.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
         Build.Set(croc, "blowParticles", Build.Go("CrocBubbleBlow", croc.transform).AddComponent<ParticleSystem>(),
             "myParticleSystem", Animals1.Bubbles("CrocBubbles", croc.transform, -1.2f, 0.3f),
             "touchLocalController", touch, "duck", duck, "waveSpot", new Water2D.WaveSpot(), "water2D", water,
-            "fishPool", pool, "emmitRateRange", new Vector2(0f, 0.3f), "lockedClips", new[] { Animals1.Clip(croc, "Action2") });
+            "fishPool", pool, "emmitRateRange", new Vector2(0f, 0.3f), "lockedClips", new[] { ClipOf(croc, "Action2") });
         Build.Set(duck, "crocodile", croc, "waveSpot", new Water2D.WaveSpot { limmit = 0.05f }, "water2D", water, "fishPool", pool);
         float[] fishX = { -2f, 0f, 2f }, fishY = { -1.8f, -2.5f, -2.1f };
         for (int i = 0; i < fishX.Length; i++)
@@ -84,8 +84,8 @@ public static partial class Scenes
 
     static partial void BuildParrot()
     {
-        Animals1.Level("4_Parrot", new Color(0.45f, 0.7f, 0.45f));
-        Parrot parrot = Animals1.Animal<Parrot>("Parrot", 0f, 0.9f, 0f, 1.6f, 2.4f,
+        AnimalLevel("4_Parrot", new Color(0.45f, 0.7f, 0.45f));
+        Parrot parrot = NewAnimal<Parrot>("Parrot", 0f, 0.9f, 0f, 1.6f, 2.4f,
             Build.S("Idle").Loop(),
             Build.S("Action1", 3f).On(0.5f, "RunPS"),
             Build.S("Action2", 2f).On(0.3f, "RunPS"),
@@ -104,7 +104,7 @@ public static partial class Scenes
         Egg[] eggs = new Egg[names.Length];
         for (int i = 0; i < eggs.Length; i++)
         {
-            eggs[i] = Animals1.Animal<Egg>(names[i], -1.3f + 1.3f * i, -1.9f, -0.2f, 0.9f, 1.1f,
+            eggs[i] = NewAnimal<Egg>(names[i], -1.3f + 1.3f * i, -1.9f, -0.2f, 0.9f, 1.1f,
                 Build.S("Idle").Loop(), Build.S("Action1", 1.5f), Build.S("Action2", 2f).On(1f, "SetRandomMat"));
             Build.Mesh(Build.Go("Shell", eggs[i].transform), shell);
             Build.Mesh(Build.Go("Chick", eggs[i].transform, 0f, 0.3f, 0.1f), bird);
@@ -112,16 +112,16 @@ public static partial class Scenes
         }
         Build.Set(parrot, "leftEgg", eggs[0], "centerEgg", eggs[1], "rightEgg", eggs[2], "relatedClips", new[] { new Animal.AnimRelated
         {
-            anim = Animals1.Clip(parrot, "Action3"),
-            related = new[] { new Animal.AnimRelated.AnimalRelatedAnim { animal = eggs[1], clip = Animals1.Clip(eggs[1], "Action1") } },
+            anim = ClipOf(parrot, "Action3"),
+            related = new[] { new Animal.AnimRelated.AnimalRelatedAnim { animal = eggs[1], clip = ClipOf(eggs[1], "Action1") } },
         } });
         Build.Add<BaterflyPoint>(Build.Go("ButterflyPoint", null, 1.8f, 1.6f, -0.3f), "angle", -20f, "scaredAnimal", parrot);
     }
 
     static partial void BuildMouse()
     {
-        Animals1.Level("5_Mouse", new Color(0.85f, 0.75f, 0.6f));
-        MouseSmall small = Animals1.Animal<MouseSmall>("MouseSmall", -1.5f, -1.1f, -0.1f, 0.8f, 0.8f,
+        AnimalLevel("5_Mouse", new Color(0.85f, 0.75f, 0.6f));
+        MouseSmall small = NewAnimal<MouseSmall>("MouseSmall", -1.5f, -1.1f, -0.1f, 0.8f, 0.8f,
             Build.S("Idle").Loop(), Build.S("Action1", 1f), Build.S("Action2", 1.5f));
         Type jumpType = typeof(MouseSmall).GetNestedType("JumpData", BindingFlags.NonPublic);
         Array jumps = Array.CreateInstance(jumpType, 2);
@@ -130,17 +130,17 @@ public static partial class Scenes
         jumps.SetValue(jump(1f, new Vector3(0f, 0f, 1f)), 0);
         jumps.SetValue(jump(-1f, new Vector3(1f, 0f, 0f)), 1);
         Build.Set(small, "jumpBody", Build.Go("JumpBody", small.transform), "jumpsData", jumps);
-        MouseOld old = Animals1.Animal<MouseOld>("MouseOld", -3.2f, -1f, 0f, 1.6f, 2f,
+        MouseOld old = NewAnimal<MouseOld>("MouseOld", -3.2f, -1f, 0f, 1.6f, 2f,
             Build.S("Idle").Loop(), Build.S("Action1", 1.2f), Build.S("useBlend").Loop().NoParameter());
         Build.Set(old, "smallMouse", small, "childHTapHoldCurve", Animals1.Curve(0f, 0f, 1f, 0.3f), "childJumpCurve", Animals1.Curve(0f, 0f, 0.4f, 1.5f, 0.8f, 0f));
         LineCurve path = Build.Add<LineCurve>(Build.Go("SonPath"), "speed", 0.03f, "points", new[] {
             new Vector3(-1f, -2.6f, 0f), new Vector3(1.5f, -2.4f, 0f), new Vector3(4f, -2.8f, 0f), new Vector3(1.5f, -3.1f, 0f), new Vector3(-1f, -2.6f, 0f) });
-        Animal son = Animals1.Animal<Animal>("MouseBig", -1f, -2.6f, -0.3f, 1f, 0.8f,
+        Animal son = NewAnimal<Animal>("MouseBig", -1f, -2.6f, -0.3f, 1f, 0.8f,
             Build.S("Idle").Loop(), Build.S("Action1").Loop(), Build.S("Action2", 1.5f));
         Build.Add<MouseBigSon>(son.gameObject, "lineCurve", path);
-        Animal mom = Animals1.Animal<Animal>("MouseMom", 3.6f, 0.2f, 0f, 1.2f, 1.8f,
+        Animal mom = NewAnimal<Animal>("MouseMom", 3.6f, 0.2f, 0f, 1.2f, 1.8f,
             Build.S("Idle").Loop(), Build.S("Action1", 2f), Build.S("Action2", 2f));
-        Build.Set(Animals1.Animal<MouseFamily>("MouseDad", 2f, 0.2f, 0f, 1.2f, 1.8f, Build.S("Idle").Loop(), Build.S("Action1", 2f)), "feoncy", mom);
+        Build.Set(NewAnimal<MouseFamily>("MouseDad", 2f, 0.2f, 0f, 1.2f, 1.8f, Build.S("Idle").Loop(), Build.S("Action1", 2f)), "feoncy", mom);
     }
 
     static class Animals1
@@ -158,26 +158,6 @@ public static partial class Scenes
                 if (animator.GetNextAnimatorClipInfo(0).Length == 0 && Time.time - entered + Time.deltaTime >= animator.GetCurrentAnimatorClipInfo(0)[0].clip.length)
                     animator.SetTrigger(next);
             }
-        }
-
-        public static void Level(string scene, Color background)
-        {
-            Build.Add<Level>(Build.Go("Level"), "SceneName", scene, "backgroundColor", background, "puzzlesForLevel", 9,
-                "puzzleTex", Build.Picture(scene), "isLockByDefault", LockedByDefault[Array.IndexOf(AnimalScenes, scene)], "baterflyZ", -2f);
-        }
-
-        // A tappable animal: its box (myCollider), an animator with these states and the Animal itself.
-        public static T Animal<T>(string name, float x, float y, float z, float w, float h, params Build.State[] states) where T : Animal
-        {
-            GameObject go = Build.Go(name, null, x, y, z);
-            BoxCollider box = Build.Box(go, w, h);
-            Build.Animate(go, states);
-            return Build.Add<T>(go, "myCollider", box);
-        }
-
-        public static AnimationClip Clip(Component animal, string name)
-        {
-            return Array.Find(animal.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name == name);
         }
 
         // Bubbles rising from this point (a MyParticleSystem with a bubble prefab).

@@ -7,29 +7,29 @@ public static partial class Scenes
 {
     static partial void BuildRabbit()
     {
-        Animals2.Level("6_Rabbit", new Color(0.55f, 0.8f, 0.45f));
-        Rabbit rabbit = Animals2.Animal<Rabbit>("Rabbit", -1.2f, -0.6f, 0f, 1.8f, 2.4f,
+        AnimalLevel("6_Rabbit", new Color(0.55f, 0.8f, 0.45f));
+        Rabbit rabbit = NewAnimal<Rabbit>("Rabbit", -1.2f, -0.6f, 0f, 1.8f, 2.4f,
             Build.S("Idle").Loop(), Build.S("Action1", 3f), Build.S("Action2", 1.5f), Build.S("Action3", 2f));
-        Carrot carrot = Animals2.Animal<Carrot>("Carrot", 1.3f, -2.2f, -0.2f, 0.6f, 1f, Build.S("Idle").Loop(), Build.S("Action1", 3f));
-        Build.Set(rabbit, "carrot", carrot, "lockedClips", new[] { Animals2.Clip(rabbit, "Action1") });
+        Carrot carrot = NewAnimal<Carrot>("Carrot", 1.3f, -2.2f, -0.2f, 0.6f, 1f, Build.S("Idle").Loop(), Build.S("Action1", 3f));
+        Build.Set(rabbit, "carrot", carrot, "lockedClips", new[] { ClipOf(rabbit, "Action1") });
         Build.Set(carrot, "rabbit", rabbit);
         Build.Add<BaterflyPoint>(Build.Go("ButterflyPoint", rabbit.transform, 0.4f, 1.3f, -0.3f), "angle", -10f, "scaredAnimal", rabbit);
     }
 
     static partial void BuildChicken()
     {
-        Animals2.Level("7_Chicken", new Color(0.8f, 0.85f, 0.5f));
-        CheckenLegs chicken = Animals2.Animal<CheckenLegs>("Chicken", -1.5f, -0.4f, 0f, 1.6f, 2f,
+        AnimalLevel("7_Chicken", new Color(0.8f, 0.85f, 0.5f));
+        CheckenLegs chicken = NewAnimal<CheckenLegs>("Chicken", -1.5f, -0.4f, 0f, 1.6f, 2f,
             Build.S("Idle").Loop().On(0.25f, "EndStep").On(0.75f, "EndStep"),
             Build.S("Action1", 1.2f).On(0.35f, "RunRelative"),
             Build.S("useBlend").Loop().NoParameter());
         ChickenChild[] chicks = new ChickenChild[2];
         for (int i = 0; i < chicks.Length; i++)
         {
-            chicks[i] = Animals2.Animal<ChickenChild>("Chick" + (i + 1), 1f + 1.2f * i, -2.2f + 0.1f * i, -0.2f, 0.7f, 0.7f,
+            chicks[i] = NewAnimal<ChickenChild>("Chick" + (i + 1), 1f + 1.2f * i, -2.2f + 0.1f * i, -0.2f, 0.7f, 0.7f,
                 Build.S("Idle").Loop().On(0f, "SetCanBeHit", 1), Build.S("Action1"), Build.S("Action2", 2f),
                 Build.S("Action3").On(0f, "SetCanBeHit", 0).On(0.9f, "SetCanBeHit", 1));
-            Build.Set(chicks[i], "meshName", "Chick", "lockedClips", new[] { Animals2.Clip(chicks[i], "Action3") });
+            Build.Set(chicks[i], "meshName", "Chick", "lockedClips", new[] { ClipOf(chicks[i], "Action3") });
             Build.Add<PressRelateJumpAnim>(chicks[i].gameObject, "jumpCurve", Animals2.Curve(0f, 0f, 0.1f, 1f, 0.2f, 0f));
         }
         Build.Set(chicks[0], "anotherChicken", chicks[1]);
@@ -55,8 +55,8 @@ public static partial class Scenes
 
     static partial void BuildCat()
     {
-        Animals2.Level("8_Cat", new Color(0.5f, 0.7f, 0.85f));
-        FatCatBranch branch = Animals2.Animal<FatCatBranch>("Branch", 0f, 1f, 0f, 7f, 0.5f,
+        AnimalLevel("8_Cat", new Color(0.5f, 0.7f, 0.85f));
+        FatCatBranch branch = NewAnimal<FatCatBranch>("Branch", 0f, 1f, 0f, 7f, 0.5f,
             Build.S("Idle").Loop(), Build.S("Action1", 1.5f), Build.S("Action3", 1.5f));
         float[] leafX = { -2.5f, 2.8f };
         for (int i = 0; i < leafX.Length; i++)
@@ -65,15 +65,15 @@ public static partial class Scenes
             Build.Sprite(leaves, "Leaves", 1.5f, 1f);
             Build.Add<LeafsAnim>(leaves, "scalePower", 0.05f);
         }
-        FatCat fat = Animals2.Animal<FatCat>("FatCat", -0.8f, 1.9f, -0.2f, 2.2f, 1.3f,
+        FatCat fat = NewAnimal<FatCat>("FatCat", -0.8f, 1.9f, -0.2f, 2.2f, 1.3f,
             Build.S("Idle").Loop(), Build.S("Action3", 2f).With(new TiggerAction3()));
-        SmallCat small = Animals2.Animal<SmallCat>("SmallCat", 2f, -1.9f, 0f, 1.2f, 1.2f,
+        SmallCat small = NewAnimal<SmallCat>("SmallCat", 2f, -1.9f, 0f, 1.2f, 1.2f,
             Build.S("Idle").Loop(), Build.S("Action1", 1.5f), Build.S("Action2", 2f));
         Build.Set(fat, "branch", branch, "smallCat", small);
         Build.Set(small, "relatedClips", new[] { new Animal.AnimRelated
         {
-            anim = Animals2.Clip(small, "Action1"),
-            related = new[] { new Animal.AnimRelated.AnimalRelatedAnim { animal = branch, clip = Animals2.Clip(branch, "Action1") } },
+            anim = ClipOf(small, "Action1"),
+            related = new[] { new Animal.AnimRelated.AnimalRelatedAnim { animal = branch, clip = ClipOf(branch, "Action1") } },
         } });
         Build.Add<BaterflyPoint>(Build.Go("ButterflyPoint", fat.transform, 0.6f, 0.7f, -0.3f), "angle", 20f, "scaredAnimal", fat);
         Build.Add<BaterflyLimmits>(Build.Go("ButterflyLimits"), "limmit", new Vector2(-1f, 2.5f));
@@ -81,7 +81,7 @@ public static partial class Scenes
 
     static partial void BuildFrog()
     {
-        Build.Set(Animals2.Level("9_Frog", new Color(0.45f, 0.7f, 0.75f)), "backgroundAudio", Build.Sound("Frog_Pond", 8f));
+        Build.Set(AnimalLevel("9_Frog", new Color(0.45f, 0.7f, 0.75f)), "backgroundAudio", Build.Sound("Frog_Pond", 8f));
         Transform points = Build.Go("Points").transform;
         JumpKeyPoint[] jumps =
         {
@@ -112,7 +112,7 @@ public static partial class Scenes
         Build.Add<JumpPoints>(Build.Go("JumpPoints"), "jumpPoints", jumps, "movePoints", moves, "curves", jumpCurves, "moveCurves", moveCurves);
         for (int i = 0; i < 2; i++)
         {
-            Animal frog = Animals2.Animal<Animal>("Frog" + (i + 1), -8f, -1.2f, 0f, 1f, 0.8f,
+            Animal frog = NewAnimal<Animal>("Frog" + (i + 1), -8f, -1.2f, 0f, 1f, 0.8f,
                 Build.S("Idle").Loop(), Build.S("Action1"), Build.S("Action2", 1.5f));
             // JumpToPoint turns a frog 90 degrees about y: its box is as deep as it is wide.
             frog.GetComponent<BoxCollider>().size = new Vector3(1f, 0.8f, 1f);
@@ -121,32 +121,12 @@ public static partial class Scenes
         }
         // Tapping a walker must not run an action of its own (that would leave its last animation off Idle and
         // MoveToPoints would not start), so it is a NoAnimAnimal.
-        NoAnimAnimal hedgehog = Animals2.Animal<NoAnimAnimal>("Hedgehog", 0f, 1.2f, 0f, 1f, 0.7f, Build.S("Idle").Loop(), Build.S("Walk").Loop());
+        NoAnimAnimal hedgehog = NewAnimal<NoAnimAnimal>("Hedgehog", 0f, 1.2f, 0f, 1f, 0.7f, Build.S("Idle").Loop(), Build.S("Walk").Loop());
         Build.Add<MoveToPoints>(hedgehog.gameObject);
     }
 
     static class Animals2
     {
-        public static Level Level(string scene, Color background)
-        {
-            return Build.Add<Level>(Build.Go("Level"), "SceneName", scene, "backgroundColor", background, "puzzlesForLevel", 9,
-                "puzzleTex", Build.Picture(scene), "isLockByDefault", true, "baterflyZ", -2f);
-        }
-
-        // A tappable animal: its box (myCollider), an animator with these states and the Animal itself.
-        public static T Animal<T>(string name, float x, float y, float z, float w, float h, params Build.State[] states) where T : Animal
-        {
-            GameObject go = Build.Go(name, null, x, y, z);
-            BoxCollider box = Build.Box(go, w, h);
-            Build.Animate(go, states);
-            return Build.Add<T>(go, "myCollider", box);
-        }
-
-        public static AnimationClip Clip(Component animal, string name)
-        {
-            return Array.Find(animal.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name == name);
-        }
-
         // Keys as time, value pairs.
         public static AnimationCurve Curve(params float[] keys)
         {

@@ -26,6 +26,27 @@ public static partial class Scenes
         Host.RegisterScene("9_Frog", () => BuildFrog());
     }
 
+    // The scene's Level, made first so that its Awake loads the sound table before the animals wake.
+    static Level AnimalLevel(string scene, Color background)
+    {
+        return Build.Add<Level>(Build.Go("Level"), "SceneName", scene, "backgroundColor", background, "puzzlesForLevel", 9,
+            "puzzleTex", Build.Picture(scene), "isLockByDefault", LockedByDefault[System.Array.IndexOf(AnimalScenes, scene)], "baterflyZ", -2f);
+    }
+
+    // A tappable animal: its box (myCollider), an animator with these states and the Animal itself.
+    static T NewAnimal<T>(string name, float x, float y, float z, float w, float h, params Build.State[] states) where T : Animal
+    {
+        GameObject go = Build.Go(name, null, x, y, z);
+        BoxCollider box = Build.Box(go, w, h);
+        Build.Animate(go, states);
+        return Build.Add<T>(go, "myCollider", box);
+    }
+
+    static AnimationClip ClipOf(Component animal, string name)
+    {
+        return System.Array.Find(animal.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name == name);
+    }
+
     static partial void BuildLoading();
     static partial void BuildInit();
     static partial void BuildMenu();
