@@ -307,6 +307,7 @@ public class CardsTabletController : MonoBehaviour
         Singleton<PlayerInfo>.Instance.isParentUnlocked = true;
         if (!Singleton<CommercialController>.Instance.ShowRewardVideo(isWatched => RewardedSucceded(isWatched)))
         {
+            PlayerPrefs.SetInt("AdditionalWait", -1);
             PopUp popUp = Singleton<PopUpController>.Instance.ShowPopUp("ErrorPopUp", true);
             popUp.closeCallback = ShowRewardMenu;
         }
@@ -338,6 +339,7 @@ public class CardsTabletController : MonoBehaviour
     void OnShareEnd(bool isSuccsed)
     {
         Debug.Log("OnShareEnd : isSuccsed=" + isSuccsed);
+        PlayerPrefs.SetInt("AdditionalWait", -1);
         if (shareBuilder != null)
             GameObject.Destroy(shareBuilder.gameObject);
         shareBuilder = null;
@@ -367,7 +369,7 @@ public class CardsTabletController : MonoBehaviour
 
     void RewardedSucceded(bool isSuccsed, int type=0)
     {
-
+        PlayerPrefs.SetInt("AdditionalWait", -1);
         MyAnalytics.AnalyticUnlocking.Type unlockType = MyAnalytics.AnalyticUnlocking.Type.ADS;
 
         if (type == 1)

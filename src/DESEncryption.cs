@@ -16,9 +16,10 @@ public class DESEncryption
         }
     }
 
+    // SPlayerPrefs uses the text whatever the answer: a value that doesn't decrypt reads as empty.
     public bool TryDecrypt(string cipher, string password, out string text)
     {
-        text = null;
+        text = string.Empty;
         try
         {
             using (DES des = CreateDES(password))
@@ -33,7 +34,6 @@ public class DESEncryption
         }
         catch (Exception)
         {
-            text = null;
             return false;
         }
     }
