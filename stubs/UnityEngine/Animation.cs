@@ -10,8 +10,6 @@ namespace UnityEngine
     public sealed class AnimationEvent
     {
         int m_Int;
-        float m_Float;
-        string m_String;
 
         // The value SendMessage passes: the parameter the host set last (none: no value).
         internal object parameter;
@@ -21,10 +19,6 @@ namespace UnityEngine
         public string functionName { get; set; }
 
         public int intParameter { get { return m_Int; } set { m_Int = value; parameter = value; } }
-
-        public float floatParameter { get { return m_Float; } set { m_Float = value; parameter = value; } }
-
-        public string stringParameter { get { return m_String; } set { m_String = value; parameter = value; } }
     }
 
     public class AnimationClip : Object

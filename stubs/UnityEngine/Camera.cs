@@ -12,7 +12,6 @@ namespace UnityEngine
         [SerializeField] private bool _orthographic;
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _nearClipPlane = 0.3f;
-        [SerializeField] private float _farClipPlane = 1000f;
         [SerializeField] private float _depth;
         [SerializeField] private Color _backgroundColor = new Color(0.192f, 0.302f, 0.471f, 0f);
         [SerializeField] private RenderTexture _targetTexture;
@@ -20,8 +19,6 @@ namespace UnityEngine
         public float fieldOfView { get { return _fieldOfView; } set { _fieldOfView = value; } }
         public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
-        public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
         public float depth { get { return _depth; } set { _depth = value; } }
         public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
         public RenderTexture targetTexture { get { return _targetTexture; } set { _targetTexture = value; } }

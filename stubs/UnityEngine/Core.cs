@@ -277,10 +277,6 @@ namespace UnityEngine
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
 
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -300,8 +296,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 

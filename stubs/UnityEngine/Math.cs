@@ -44,9 +44,7 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 back => new Vector3(0, 0, -1);
 
@@ -211,25 +209,6 @@ namespace UnityEngine
             return m;
         }
 
-        // OpenGL-style projection of a right-handed view space (the camera looks down -z); clip z in -1..1.
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float f = 1 / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
-            return new Matrix4x4
-            {
-                m00 = f / aspect, m11 = f, m22 = (zFar + zNear) / (zNear - zFar),
-                m23 = 2 * zFar * zNear / (zNear - zFar), m32 = -1
-            };
-        }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar) =>
-            new Matrix4x4
-            {
-                m00 = 2 / (right - left), m03 = -(right + left) / (right - left),
-                m11 = 2 / (top - bottom), m13 = -(top + bottom) / (top - bottom),
-                m22 = -2 / (zFar - zNear), m23 = -(zFar + zNear) / (zFar - zNear), m33 = 1
-            };
-
         // Gauss-Jordan elimination; a singular matrix gives the zero matrix.
         public Matrix4x4 inverse
         {
@@ -282,11 +261,6 @@ namespace UnityEngine
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
-        public Vector3 MultiplyVector(Vector3 v) =>
-            new Vector3(m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 m = new Matrix4x4();
@@ -305,10 +279,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
@@ -323,15 +295,12 @@ namespace UnityEngine
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Floor(float f) => MathF.Floor(f);
         public static float Ceil(float f) => MathF.Ceiling(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
         public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
 
         public static bool Approximately(float a, float b) =>
@@ -350,9 +319,7 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1, 1);
         public static Color black => new Color(0, 0, 0, 1);
         public static Color clear => new Color(0, 0, 0, 0);
-        public static Color red => new Color(1, 0, 0, 1);
         public static Color green => new Color(0, 1, 0, 1);
-        public static Color blue => new Color(0, 0, 1, 1);
         public static Color yellow => new Color(1, 0.92f, 0.016f, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 
@@ -426,47 +393,6 @@ namespace UnityEngine
         public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-
-        public void Encapsulate(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            SetMinMax(new Vector3(MathF.Min(lo.x, p.x), MathF.Min(lo.y, p.y), MathF.Min(lo.z, p.z)),
-                new Vector3(MathF.Max(hi.x, p.x), MathF.Max(hi.y, p.y), MathF.Max(hi.z, p.z)));
-        }
-
-        void SetMinMax(Vector3 lo, Vector3 hi)
-        {
-            center = (lo + hi) * 0.5f;
-            extents = (hi - lo) * 0.5f;
-        }
-
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
-        // Slab test: true when the ray meets the box ahead of its origin; distance is where it enters
-        // (negative when the origin is inside the box).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            bool hit = Slab(o.x, d.x, lo.x, hi.x, ref tMin, ref tMax) && Slab(o.y, d.y, lo.y, hi.y, ref tMin, ref tMax)
-                && Slab(o.z, d.z, lo.z, hi.z, ref tMin, ref tMax) && tMax >= 0;
-            distance = hit ? tMin : 0;
-            return hit;
-        }
-
-        static bool Slab(float o, float d, float lo, float hi, ref float tMin, ref float tMax)
-        {
-            if (MathF.Abs(d) < 1e-12f)
-                return o >= lo && o <= hi;
-            float t1 = (lo - o) / d, t2 = (hi - o) / d;
-            tMin = MathF.Max(tMin, MathF.Min(t1, t2));
-            tMax = MathF.Min(tMax, MathF.Max(t1, t2));
-            return tMin <= tMax;
-        }
     }
 
     // One generator for the whole game; the host seeds it with InitState so runs repeat.
@@ -483,15 +409,6 @@ namespace UnityEngine
             min < max ? rng.Next(min, max) : min > max ? rng.Next(max + 1, min + 1) : min;
 
         public static float Range(float min, float max) => min + (max - min) * value;
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float r = MathF.Sqrt(value), a = value * 2 * MathF.PI;
-                return new Vector2(r * MathF.Cos(a), r * MathF.Sin(a));
-            }
-        }
     }
 
     public struct Keyframe

@@ -136,15 +136,13 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        [SerializeField] private Vector2 _offset = new Vector2(0f, 0f);
         [SerializeField] private Vector2 _size = new Vector2(1f, 1f);
 
-        public Vector2 offset { get { return _offset; } set { _offset = value; } }
         public Vector2 size { get { return _size; } set { _size = value; } }
 
         internal override void LocalRect(out Vector2 center, out Vector2 size)
         {
-            center = _offset;
+            center = new Vector2();
             size = _size;
         }
     }

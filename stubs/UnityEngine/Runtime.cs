@@ -795,13 +795,5 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Engine.QueueScene(sceneName, true, mode); }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Engine.QueueScene(sceneName, false, LoadSceneMode.Additive); }
-
-        public static int sceneCount { get { return Engine.scenes.Count; } }
-
-        public static Scene GetSceneAt(int index)
-        {
-            Engine.SceneRecord rec = Engine.scenes[index];
-            return new Scene(rec.handle, rec.name, true);
-        }
     }
 }
