@@ -25,6 +25,11 @@ public class Jobs1to8Test : GameTest
         Assert.True(Find<MainMenuPlay>().transform.childCount > 0);
         Assert.True(PlayerInfo.Instance.IsSceneAwailable(0));
         Assert.True(Logged("[ads] rewarded video loaded"));
+        Assert.Null(Find<DebugEnabler>());
+        Host.Quit();
+        Start(lang: SystemLanguage.Russian);
+        LocalizeImage logo = Find<LocalizeImage>();
+        Assert.Same(Field<Sprite>(logo, "russianLogo"), logo.GetComponent<SpriteRenderer>().sprite);
     }
 
     [Fact]
