@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -201,7 +202,11 @@ public class GameController : Singleton<GameController>
                 locked.Add(i);
         }
 
-        if (locked.Count > 0)
+        // The period's free animal is the first still locked one the notifications announced (nextFree); random when none is.
+        int scheduled = info.nextFree.Values.FirstOrDefault(locked.Contains, -1);
+        if (scheduled >= 0)
+            info.freeLevel = scheduled;
+        else if (locked.Count > 0)
             info.freeLevel = locked[UnityEngine.Random.Range(0, locked.Count)];
 
         info.SetPrevTime(DateTime.Now);

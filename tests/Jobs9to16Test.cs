@@ -50,9 +50,11 @@ public class Jobs9to16Test : GameTest
         Assert.Equal(Scenes.AnimalScenes[free], GameController.Instance.level.SceneName);
         Do("click GameMenu.PauseDown");
         AssertBackOnCards();
+        string announced = Notification.Instance.Scheduled.First(n => n.body.StartsWith("Free today")).body;
         info.SetPrevTime(DateTime.Now - GameController.Instance.freePeriod);
         Wait(3f);
         Assert.NotEqual(free, (int)info.freeLevel);
+        Assert.Equal(announced, "Free today: " + LocalizationController.Instance.GetStr("NOTIFY_LVL_" + (info.freeLevel + 1)));
         Assert.False(info.IsSceneAwailable(free));
         Assert.Equal(MainMenuHelper.MENUTYPE.MAIN, Find<MainMenuHelper>().menuShow);
         Notification.Instance.Scheduled.Clear();
