@@ -50,7 +50,7 @@ public class FindCardAnimal : Animal
         }
         ttime = 0f;
         emmitParticle = true;
-        CancelInvoke();
+        CancelInvoke("CancelParticle");
         Invoke("CancelParticle", 10);
     }
 

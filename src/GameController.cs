@@ -169,9 +169,11 @@ public class GameController : Singleton<GameController>
         if (level == null)
             return;
 
+        // Under the locked pause a level is left only by holding its back button.
         if (gameState == GameState.GAME_PLAY)
         {
-            ((GameMenu)AbstractMenu.GetMenu(AbstractMenu.MenuListID.GAME)).OnMenu();
+            if (!PlayerInfo.Instance.isPauseLocked)
+                ((GameMenu)AbstractMenu.GetMenu(AbstractMenu.MenuListID.GAME)).OnMenu();
         }
         else if (level is MainMenuLevel)
         {

@@ -643,7 +643,8 @@ public class PlayerInfo : Singleton<PlayerInfo>
         MyAnalytics.analitic_attributes["order"] = cardTapped.order.ToString();
         if (cardTapped.order <= 1)
         {
-            MyAnalytics.SendCustomAtribute(cardTapped.GetTagEventName()+"_First", ref MyAnalytics.analitic_attributes);
+            Dictionary<string, object> firstAttributes = new Dictionary<string, object>(MyAnalytics.analitic_attributes);
+            MyAnalytics.SendCustomAtribute(cardTapped.GetTagEventName()+"_First", ref firstAttributes);
         }
         MyAnalytics.SendCustomAtribute(cardTapped.GetTagEventName(), ref MyAnalytics.analitic_attributes);
     }
@@ -659,7 +660,8 @@ public class PlayerInfo : Singleton<PlayerInfo>
         MyAnalytics.analitic_attributes["isCompleted"] = unlocking.isCompleted ? "T" : "F";
         if (unlocking.order <= 1)
         {
-            MyAnalytics.SendCustomAtribute(unlocking.GetTagEventName()+"_First", ref MyAnalytics.analitic_attributes);
+            Dictionary<string, object> firstAttributes = new Dictionary<string, object>(MyAnalytics.analitic_attributes);
+            MyAnalytics.SendCustomAtribute(unlocking.GetTagEventName()+"_First", ref firstAttributes);
         }
         MyAnalytics.SendCustomAtribute(unlocking.GetTagEventName(), ref MyAnalytics.analitic_attributes);
     }

@@ -164,7 +164,9 @@ public class Jobs9to16Test : GameTest
         Do("click MainMenuHelper.GoToMain", "wait 2", "click MainMenuHelper.GoToOptions", "wait 0.5");
         AnswerParentCheck();
         Do("click OptionPopUp.OnLockedBtnPress", "click OptionPopUp.OnOptionClose", "wait 1");
-        Do("click MainMenuHelper.GoToCards", "wait 3", "click MainMenu.OnSelcetedLevelPress 0", "wait 3", "click GameMenu.PauseDown", "wait 0.5");
+        Do("click MainMenuHelper.GoToCards", "wait 3", "click MainMenu.OnSelcetedLevelPress 0", "wait 3", "key Escape", "wait 3");
+        Assert.Equal("1_Cow", GameController.Instance.level.SceneName);
+        Do("click GameMenu.PauseDown", "wait 0.5");
         BindCircleForImage circle = Find<BindCircleForImage>();
         Assert.InRange(circle.value, 0.2f, 0.5f);
         Do("click GameMenu.PauseUp", "wait 1.5");
@@ -207,6 +209,8 @@ public class Jobs9to16Test : GameTest
         Wait(10f);
         Assert.All(cards, c => Assert.True(c == null));
         Assert.Equal(8, Object.FindObjectsOfType<Card>().Length);
+        Do("tap PairsCat", "wait 0.3");
+        Assert.Equal("Action3", State(animal));
     }
 
     [Fact]
@@ -279,10 +283,12 @@ public class Jobs9to16Test : GameTest
         int id = OpenLockedCard();
         string name = GameController.Instance.GetAnimalName(id);
         Assert.True(Logged("[analytics] AnimalCardTap_First type=LOCK levelName=" + name + " order=1"));
+        Assert.True(Logged("[analytics] AnimalCardTap type=LOCK levelName=" + name + " order=1"));
         Do("click PuzzleRewardPopUp.OnPlus1Press", "wait 0.5");
         AnswerParentCheck();
         Wait(4f);
         Assert.True(Logged("[analytics] AnimalUnlocking_First type=ADS levelName=" + name + " order=1 menuSession=1 isCompleted=T"));
+        Assert.True(Logged("[analytics] AnimalUnlocking type=ADS levelName=" + name + " order=1 menuSession=1 isCompleted=T"));
         UsePaidStore();
         Do("key Escape", "wait 2", "click PuzzleRewardPopUp.OnPurchaseLevelPress", "wait 2");
         Assert.True(Logged("[analytics] AnimalUnlocking type=INAPP levelName=" + name + " order=2 menuSession=1 isCompleted=T"));
