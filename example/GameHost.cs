@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using AppodealAds.Unity.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -31,6 +32,8 @@ public static class GameHost
                 case "tap": Hold(Target(words.Skip(1).ToArray()), 0f); break;
                 case "hold": Hold(Target(words.Skip(1).Take(words.Length - 2).ToArray()), Number(words[words.Length - 1])); break;
                 case "click": Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); break;
+                case "slide": Slide(Find(string.Join(" ", words.Skip(1).Take(words.Length - 2))).GetComponent<Slider>(), Number(words[words.Length - 1])); break;
+                case "fill": Appodeal.hasFill = words[1] == "on"; break;
                 case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frame(); break;
                 case "pause": Host.Pause(true); break;
                 case "resume": Host.Pause(false); break;
@@ -67,6 +70,13 @@ public static class GameHost
         }
         Host.Touch(point, TouchPhase.Ended);
         Host.Frame();
+    }
+
+    // The player moves a slider: its value, then what the scene wired to its change.
+    static void Slide(Slider slider, float value)
+    {
+        slider.value = value;
+        slider.onValueChanged.Invoke(value);
     }
 
     public static void Tap(string target) { Hold(Target(target.Split(' ')), 0f); }
@@ -135,6 +145,15 @@ public static class GameHost
         return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
     }
 
+    // The sprite an object shows, when it is not named like the object: " [LogoRussian]".
+    static string SpriteOf(GameObject go)
+    {
+        SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
+        Image image = go.GetComponent<Image>();
+        Sprite sprite = sr != null ? sr.sprite : image != null ? image.sprite : null;
+        return sprite == null || go.name.StartsWith(sprite.name) ? string.Empty : " [" + sprite.name + "]";
+    }
+
     // The screen stand-in: what each camera shows, the texts of the UI, open popups, level and menu.
     public static void Look()
     {
@@ -159,12 +178,13 @@ public static class GameHost
                     continue;
                 Vector3 p = cam.WorldToScreenPoint(go.transform.position);
                 if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height)
-                    seen.Add(go.name + " (" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")");
+                    seen.Add(go.name + SpriteOf(go) + " (" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")");
             }
             Host.Write("camera " + cam.name + ": " + string.Join(", ", seen.Take(40)) + (seen.Count > 40 ? ", ... " + (seen.Count - 40) + " more" : ""));
         }
         IEnumerable<string> texts = Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.name + " \"" + t.text + "\"");
         Host.Write("texts: " + string.Join(", ", texts));
+        Host.Write("images: " + string.Join(", ", Object.FindObjectsOfType<Image>().Where(i => i.sprite != null).Select(i => i.name + " [" + i.sprite.name + "]")));
         Host.Write("popups: " + string.Join(", ", Object.FindObjectsOfType<PopUp>().Where(p => p.IsShowed).Select(p => p.name)));
     }
 }

@@ -30,7 +30,7 @@ public static class Program
         }
 
         GameHost.Boot(data, seed, width, height, lang);
-        Console.WriteLine("host: commands are wait S, tap X Y|NAME, hold X Y|NAME S, click Type.Method [ARG], key Escape, pause, resume, look, quit");
+        Console.WriteLine("host: commands are wait S, tap X Y|NAME, hold X Y|NAME S, click Type.Method [ARG], slide NAME V, fill on|off, key Escape, pause, resume, look, quit");
         string line;
         while (!Host.HasQuit && (line = Console.ReadLine()) != null)
             GameHost.Command(line);

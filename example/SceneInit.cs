@@ -141,9 +141,11 @@ public static partial class Scenes
             ParentProtectionPopUp parents = Add<ParentProtectionPopUp>(check, "hintTextField", Label("Hint", check.transform, string.Empty));
             Transform o = Panel("OptionPopUp", root.transform).transform;
             Sprite on = Art("On"), off = Art("Off");
+            Slider tapFreeze = Ui("TapFreeze", o).AddComponent<Slider>();
             OptionPopUp options = Add<OptionPopUp>(o.gameObject, "musicBtn", Icon("MusicBtn", o, on), "soundBtn", Icon("SoundBtn", o, on), "autoPlayBtn", Icon("AutoPlayBtn", o, on),
-                "lockedPause", Icon("LockedPauseBtn", o, off), "tapFreeze", Ui("TapFreeze", o).AddComponent<Slider>(), "onSprite", on, "offSprite", off,
+                "lockedPause", Icon("LockedPauseBtn", o, off), "tapFreeze", tapFreeze, "onSprite", on, "offSprite", off,
                 "arrowPickBack", (RectTransform)Icon("ArrowPickBack", o).transform);
+            tapFreeze.onValueChanged.AddPersistentListener(options, "OnTapFreezeSlider");
             Transform r = Panel("PuzzleRewardPopUp", null).transform;
             r.gameObject.AddComponent<GraphicRaycaster>();
             PuzzleRewardPopUp reward = Add<PuzzleRewardPopUp>(r.gameObject, "adsAwailableColor", Color.white, "adsUnawailableColor", Color.gray,

@@ -184,6 +184,7 @@ namespace UnityEngine.Audio
         public bool SetFloat(string name, float value)
         {
             values[name] = value;
+            Host.Write("[mixer] " + name + " = " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return true;
         }
 

@@ -69,10 +69,18 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
         [SerializeField]
         float m_Value;
+        [SerializeField]
+        SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float value { get { return m_Value; } set { m_Value = value; } }
+
+        // What the scene wires to a change of the slider by the player.
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
     }
 
     public class GraphicRaycaster : Behaviour { }
