@@ -18,7 +18,7 @@ public class AudioSourceWithBlend : MonoBehaviour
 
     private float queueSoundTime = 0;
 
-    SortedList<float, SoundController.SoundInfo> queueSounds = new SortedList<float, SoundController.SoundInfo>();
+    SortedList<float, SoundController.SoundInfo> queueSounds = new SortedList<float, SoundController.SoundInfo>(Comparer<float>.Create((a, b) => a > b ? 1 : -1));
     private float blendOut = 1f;
     private float maxVolume = 1f;
 
@@ -174,7 +174,7 @@ public class AudioSourceWithBlend : MonoBehaviour
                 otherSource.volume = 0;
                 otherSource.Stop();
                 otherSource.clip = null;
-                enabled = duration > 0;
+                enabled = duration > 0 || queueSounds.Count > 0;
             }
         }
     }

@@ -33,6 +33,7 @@ public class BuildedPuzzleHolder : MonoBehaviour
     {
         jerk = Vector3.zero;
         angularV = 0;
+        weight = 1f;
 
         transform.localPosition = Vector3.zero;
         transform.localRotation = Quaternion.identity;
@@ -61,7 +62,7 @@ public class BuildedPuzzleHolder : MonoBehaviour
         {
             total = 1;
         }
-        float normWeight = 0.1f + (total - weight) / (total);
+        float normWeight = 0.1f + Mathf.Max(0f, total - weight) / (total);
 
         Vector2 vv = ((Vector2)hookedPos).normalized;
         jerk = new Vector3(-jerkPower * vv.x, -jerkPower * vv.y, 0) * power;

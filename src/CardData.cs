@@ -101,8 +101,8 @@ public class CardData : MonoBehaviour
     public void RunPurchase()
     {
         cardBaseAnim.Play("PuzzlePurchase");
-        Invoke("MeshCheck", 0.9f);
         ZoomOutStart();
+        Invoke("MeshCheck", 0.9f);
     }
 
     public void RunZoomToMe()
@@ -293,6 +293,8 @@ public class CardData : MonoBehaviour
                         ++i;
                     }
 
+                    if (puzzleMesh != null)
+                        Destroy(puzzleMesh);
                     puzzleMesh = new Mesh();
                     puzzleMesh.CombineMeshes(combine, true, true);
                     transform.gameObject.SetActive(true);

@@ -389,18 +389,21 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
         else if (isAppOdealLoaded > 0)
         {
             // Fallback when the counter says something loaded but no type reports isLoaded; the
-            // combined show is tried without storing rewardReturn.
+            // combined show is tried.
             isAppOdealLoaded = Mathf.Clamp(isAppOdealLoaded -= 1, 0, 100);
+            _rewardReturn = rewardReturn;
             isShow = Appodeal.show(Appodeal.INTERSTITIAL | Appodeal.NON_SKIPPABLE_VIDEO);
         }
         // The screen flag and the mute are set only for a started show with a callback waiting,
-        // because only then will appODealcallbackCall reset them.
+        // because only then will appODealcallbackCall reset them; a show that did not start keeps no callback.
         isAppODealOnScreen = false;
         if (isShow && _rewardReturn != null)
         {
             isAppODealOnScreen = true;
             Singleton<SoundController>.Instance.Mute();
         }
+        else
+            _rewardReturn = null;
         return isShow;
 
     }
@@ -690,6 +693,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
             timeInters = delayInters;
             canShowAdColony = false;
             this.Invoke("AdcolonyAllowed", delayToShowAdColony);
+            CancelInvoke("TryToRunCommercial");
             RunCommercial();
         }
     }
@@ -707,11 +711,11 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     bool isAdColonyInterReady = false;
     bool isAdColonyRewardReady = false;
     /// <summary>
-    /// Used when ShowRewardVideo gets no callback. It throws when a provider reports the result, so
-    /// callers that need the outcome must pass their own.
+    /// Used when ShowRewardVideo gets no callback. It only logs the result, so callers that need the
+    /// outcome must pass their own.
     /// </summary>
     public void DefaultRewardCallBack(bool isOk)
     {
-        throw new System.Exception("DefaultRewardCallBack Is Empty");
+        UnityEngine.Debug.Log("DefaultRewardCallBack : " + isOk);
     }
 }

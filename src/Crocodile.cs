@@ -174,8 +174,8 @@ public class Crocodile : Animal {
             emmitTime += Time.deltaTime;
             if (emmitTime >= emmitRate)
             {
+                emmitTime -= emmitRate;
                 emmitRate = myParticleSystem.spawnPeriod + Random.Range(emmitRateRange.x, emmitRateRange.y);
-                emmitTime = emmitRate - emmitTime;
                 myParticleSystem.SpawnParticle(myParticleSystem.transform.position, new Vector2(0, 1));
             }   
         }

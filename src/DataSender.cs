@@ -232,7 +232,7 @@ public class DataSender : MonoBehaviour
 
     public string ScreenShotName()
     {
-        return "" + Application.persistentDataPath + "screen.png";
+        return "" + Application.persistentDataPath + "/screen.png";
     }
 
     /// <summary>
@@ -318,6 +318,7 @@ public class DataSender : MonoBehaviour
             }
             // Uploads the blended pixels; later captures reuse this same texture object.
             screenShot.Apply();
+            Destroy(watermNow);
 
 
         }

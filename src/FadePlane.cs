@@ -69,8 +69,7 @@ public class FadePlane : MonoBehaviour
 		fadeState = 1;
 
 		UseBlendFactor( 1 );
-		time = 0f;
-		fadeState = 0;
+		time = fadeDuration;
 		isFadeInOut = false;
 	}
 		

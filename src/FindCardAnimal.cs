@@ -82,7 +82,7 @@ public class FindCardAnimal : Animal
             if (emmitTime >= emmitRate2)
             {
                 emmitRate = myParticleSystem.spawnPeriod + Random.Range(emmitRateRange.x, emmitRateRange.y);
-                emmitTime = emmitRate - emmitTime;
+                emmitTime -= emmitRate2;
                 myParticleSystem.SpawnParticle(myParticleSystem.transform.position + new Vector3(Random.Range(-1.0f, 0.3f), 0, 0), new Vector2(0, 1));
             }
         }

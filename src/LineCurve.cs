@@ -124,6 +124,6 @@ public class LineCurve : BezierCurve
 
     public override Vector3 GetVelocity(float t)
     {
-        return new Vector3(xCurve.Evaluate(t), yCurve.Evaluate(t), 0) - transform.position;
+        return new Vector3(xCurve.Evaluate(t + 0.01f) - xCurve.Evaluate(t), yCurve.Evaluate(t + 0.01f) - yCurve.Evaluate(t), 0) / 0.01f;
     }
 }

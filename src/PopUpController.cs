@@ -113,6 +113,9 @@ public class PopUpController : Singleton<PopUpController>
 		if(!popUp.IsShowed)
 		{
 			popUp.Open();
+		}
+		if(!openPopUps.Contains(popUp))
+		{
 			openPopUps.AddLast(popUp);
 		}
 	}
@@ -135,8 +138,8 @@ public class PopUpController : Singleton<PopUpController>
 
 	public void ClosePopUp(PopUp popUp)
 	{
-		FadeOut();
 		openPopUps.Remove(popUp);
+		FadeOut();
 	}
 
 	public void ClosePopUp(string popUpName)
@@ -159,12 +162,12 @@ public class PopUpController : Singleton<PopUpController>
 
 	private void FadeOut()
 	{
-		bool useFadePanel = true;
+		bool useFadePanel = false;
 		foreach (PopUp popUp in openPopUps)
 		{
 			if (!popUp.IsUseManualBlackBack)
 			{
-				useFadePanel = false;
+				useFadePanel = true;
 				break;
 			}
 		}

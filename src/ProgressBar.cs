@@ -31,7 +31,7 @@ public class ProgressBar : MonoBehaviour
 	bool isFadeShow;
 	void LoadMainMenu()
 	{
-		if (isFadeShow)
+		if (isFadeShow || fadePlane.IsFaded)
 			return;
 
 		isFadeShow = true;

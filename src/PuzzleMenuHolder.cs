@@ -93,7 +93,7 @@ public class PuzzleMenuHolder : MonoBehaviour {
 		if (gridSize.y < 2) {
 			gridSize.y = 2;
 		}
-		float dimMax = Mathf.Max (Singleton<PuzzleLevel>.Instance.defaultGridSize.x / gridSize.x, Singleton<PuzzleLevel>.Instance.defaultGridSize.y / (gridSize.y)) * (1f - (2f * puzzlePartBorder));
+		float dimMax = Mathf.Min (Singleton<PuzzleLevel>.Instance.defaultGridSize.x / gridSize.x, Singleton<PuzzleLevel>.Instance.defaultGridSize.y / (gridSize.y)) * (1f - (2f * puzzlePartBorder));
 		DestroyGrid ();
 		this.gridSize = gridSize;
 		puzzleGrid = new PuzzlePart[(int)gridSize.x][];
@@ -125,7 +125,7 @@ public class PuzzleMenuHolder : MonoBehaviour {
 		}
 		int l = puzzleGrid.Length;
 		int found = (int)Mathf.Ceil(l / 2f - 1);
-		PuzzlePart mainPuzzle = puzzleGrid [found][found];
+		PuzzlePart mainPuzzle = puzzleGrid [found][(int)Mathf.Ceil(puzzleGrid [found].Length / 2f - 1)];
 		foreach (KeyValuePair<PuzzlePart, Vector3> drop in puzzlePlacePos) { 
 			drop.Key.hocked = mainPuzzle;
 		}

@@ -73,6 +73,7 @@ public class PuzzlePart : MonoBehaviour {
 
 	public void ShootMe (Vector3 from, Vector3 to, float speed = 0.15f, ShootEndCallBack shootEndCallBack = null) {
 		this.shootEndCallBack = shootEndCallBack;
+		this.speed = speed;
 		isShooted = true;
 		shootTime = 0f;
 		shootFrom = from;

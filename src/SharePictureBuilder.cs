@@ -47,7 +47,7 @@ public class SharePictureBuilder : MonoBehaviour
 		}
 		else
 		{
-			for(int i=0;i<Mathf.Min(mainAnimals,tr.Count);i++)
+			for(int i=0, count=Mathf.Min(mainAnimals,tr.Count);i<count;i++)
 			{
 				int next = UnityEngine.Random.Range(0,tr.Count);
 				tr[next].gameObject.SetActive(false);

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class SoundController : Singleton<SoundController> {
 
@@ -142,17 +143,17 @@ public class SoundController : Singleton<SoundController> {
 						}
 						else if(attrib.Name == "Blend")
 						{
-							soundInfo.blend = float.Parse(attrib.Value);
+							soundInfo.blend = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 							if(soundInfo.blendIn == -1f)
 								soundInfo.blendIn = soundInfo.blend;
 						}
 						else if(attrib.Name == "BlendIn")
 						{
-							soundInfo.blendIn = float.Parse(attrib.Value);
+							soundInfo.blendIn = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 						}
 						else if(attrib.Name == "Duration")
 						{
-							soundInfo.duration = float.Parse(attrib.Value);
+							soundInfo.duration = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 						}
 						else if(attrib.Name == "EndOnIdle")
 						{
@@ -180,7 +181,7 @@ public class SoundController : Singleton<SoundController> {
 
 							string animName = n3.GetAttribute("Name").Value;
 
-							float fTime = float.Parse(n3.GetAttribute("Delay").Value);
+							float fTime = float.Parse(n3.GetAttribute("Delay").Value, CultureInfo.InvariantCulture);
 
 							if(!groupData.sounds.TryGetValue(animName, out groupAnimSoundData))
 							{
@@ -227,7 +228,7 @@ public class SoundController : Singleton<SoundController> {
 					NanoXMLAttribute timeShiftAttr = n2.GetAttribute("TimeShift");
 					if(timeShiftAttr != null)
 					{
-						groupAnimSoundData.queueDelay = float.Parse(timeShiftAttr.Value);
+						groupAnimSoundData.queueDelay = float.Parse(timeShiftAttr.Value, CultureInfo.InvariantCulture);
 					}
 
 					foreach(NanoXMLNode n3 in n2.SubNodes)
@@ -256,21 +257,21 @@ public class SoundController : Singleton<SoundController> {
 								}
 								else if(attrib.Name == "Blend")
 								{
-									soundInfo.blend = float.Parse(attrib.Value);
+									soundInfo.blend = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 									if(soundInfo.blendIn == -1f)
 										soundInfo.blendIn = soundInfo.blend;
 								}
 								else if(attrib.Name == "BlendIn")
 								{
-									soundInfo.blendIn = float.Parse(attrib.Value);
+									soundInfo.blendIn = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 								}
 								else if(attrib.Name == "Delay")
 								{
-									soundInfo.delay = float.Parse(attrib.Value);
+									soundInfo.delay = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 								}
 								else if(attrib.Name == "Duration")
 								{
-									soundInfo.duration = float.Parse(attrib.Value);
+									soundInfo.duration = float.Parse(attrib.Value, CultureInfo.InvariantCulture);
 								}
 								else if(attrib.Name == "EndOnIdle")
 								{
@@ -383,7 +384,9 @@ public class SoundController : Singleton<SoundController> {
 
 		debugCount--;
 
-		sInfo.audioClip = www.GetAudioClip(false, true);
+		if(www.error == null)
+			sInfo.audioClip = www.GetAudioClip(false, true);
+		www.Dispose();
 	}
 
 	public bool HaveSounds(string animalName)
@@ -553,9 +556,9 @@ public class SoundController : Singleton<SoundController> {
 	{
 		if(mainMixer != null)
 		{
-			mainMixer.SetFloat("GUIVol", 0);
-			mainMixer.SetFloat("AnimalVol", 0);
-			mainMixer.SetFloat("EnvVol", -8);
+			mainMixer.SetFloat("GUIVol", PlayerPrefs.GetFloat("GUIVol", 0));
+			mainMixer.SetFloat("AnimalVol", PlayerPrefs.GetFloat("AnimalVol", 0));
+			mainMixer.SetFloat("EnvVol", PlayerPrefs.GetFloat("EnvVol", -8));
 		}
 	}
 
@@ -572,8 +575,8 @@ public class SoundController : Singleton<SoundController> {
 	{
 		if(mainMixer != null)
 		{
-			mainMixer.SetFloat("GUIVol", 0);
-			mainMixer.SetFloat("AnimalVol", -8);
+			mainMixer.SetFloat("GUIVol", PlayerPrefs.GetFloat("GUIVol", 0));
+			mainMixer.SetFloat("AnimalVol", PlayerPrefs.GetFloat("AnimalVol", 0));
 		}
 	}
 

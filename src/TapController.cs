@@ -10,6 +10,7 @@ public class TapController : Singleton<TapController> {
 		public Vector2 currentSwipePos;
 
         public int pointerID;
+		public Animal animal;
 	}
 
 	bool isTapEnable = false;
@@ -185,7 +186,7 @@ public class TapController : Singleton<TapController> {
 		if(g != null)
 		{
 			animal = g.GetComponent<Animal>();
-			if(animal == null)
+			if(animal == null && g.transform.parent != null)
 				animal = g.transform.parent.gameObject.GetComponent<Animal>();
 
 			if(animal == null)
@@ -197,6 +198,7 @@ public class TapController : Singleton<TapController> {
 				catch(System.Exception){}
 			}
 
+			touchData.animal = animal;
 			if(animal != null)
 			{
 				TapAnimal(animal);
@@ -208,7 +210,7 @@ public class TapController : Singleton<TapController> {
 				{
                     ad.StartAction();
 				}
-				else
+				else if(g.transform.parent != null)
 				{
 					ad = g.transform.parent.gameObject.GetComponent<AdditionalAction>();
 					if(ad != null)
@@ -233,10 +235,10 @@ public class TapController : Singleton<TapController> {
 	{
 		touchData.isSwipeDown = false;
 
-		if(animal != null)
+		if(touchData.animal != null)
 		{
-			animal.EndAction();
-			animal = null;
+			touchData.animal.EndAction();
+			touchData.animal = null;
 		}
 	}
 

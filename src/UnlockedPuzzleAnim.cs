@@ -74,7 +74,7 @@ public class UnlockedPuzzleAnim : MonoBehaviour
 		}
 		float x = xCurve.Evaluate (time % xCurve.keys [xCurve.length - 1].time);
 		float y = yCurve.Evaluate (time % yCurve.keys [yCurve.length - 1].time);
-		float a = aCurve.Evaluate (time % aCurve.keys [aCurve.length - 1].time * _angleSpeed) * _angleRate;
+		float a = aCurve.Evaluate (time * _angleSpeed % aCurve.keys [aCurve.length - 1].time) * _angleRate;
 		_angleRate = Mathf.Clamp (_angleRate + 0.01f, 0f, angleRate);
 		_angleSpeed = Mathf.Clamp (_angleSpeed + 0.01f, 0f, angleSpeed);
 		Vector3 pos = dP + new Vector3 (x, y, 0f);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -105,8 +106,10 @@ public class Jobs1to8Test : GameTest
         Assert.Equal(locked, (int)PlayerInfo.Instance.firstLockedTapped);
         Assert.Equal(locked, PlayerPrefs.GetInt("firstFree", -1));
         Do("click PuzzleRewardPopUp.ClosePuzzle", "wait 3");
-        TapCard(0);
-        Wait(3f);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU"); // a phone that writes 0,1: the level's sound table still reads
+        try { TapCard(0); Wait(3f); } finally { CultureInfo.CurrentCulture = culture; }
+        Assert.True(SoundController.Instance.HaveSounds("Cow"));
         Assert.Equal("1_Cow", GameController.Instance.level.SceneName);
         Assert.Equal(GameController.GameState.GAME_PLAY, GameController.Instance.gameState);
     }
@@ -115,7 +118,8 @@ public class Jobs1to8Test : GameTest
     public void Job6_AnAdEarnsThreePiecesThenOne()
     {
         int id = OpenLockedCard();
-        Do("click PuzzleRewardPopUp.OnPlus1Press");
+        Do("click PuzzleRewardPopUp.OnPlus1Press", "wait 0.5");
+        Assert.True(PopUpController.Instance.IsFaded);
         AnswerParentCheck();
         Assert.True(Logged("[ads] rewarded video shown"));
         Assert.Equal(-255f, Mixer("GUIVol"));
@@ -128,6 +132,9 @@ public class Jobs1to8Test : GameTest
         Wait(2.5f);
         Do("click PuzzleRewardPopUp.OnPlus1Press", "wait 3.5");
         Assert.Equal(4, PlayerInfo.Instance.UnlockedPuzzlesCount(id));
+        Assert.True(CommercialController.Instance.ShowRewardVideo());
+        Wait(3.5f);
+        Assert.Equal(0f, Mixer("GUIVol"));
         Restart();
         Assert.Equal(4, PlayerInfo.Instance.UnlockedPuzzlesCount(id));
     }
@@ -145,7 +152,7 @@ public class Jobs1to8Test : GameTest
         OpenPopUp("CollectPopUp").OkBtnPress();
         Wait(2.5f);
         Do("click PuzzleRewardPopUp.OnSharePress", "wait 0.5");
-        string shot = Application.persistentDataPath + "screen.png";
+        string shot = Path.Combine(Application.persistentDataPath, "screen.png");
         Assert.True(File.Exists(shot));
         Assert.True(Logged("[android] startActivity action=android.intent.action.SEND"));
         Do("pause", "wait 0.5", "resume", "wait 1");

@@ -102,8 +102,36 @@ public class Jobs9to16Test : GameTest
             Assert.Equal(Scenes.AnimalScenes[level], GameController.Instance.level.SceneName);
             foreach (string row in Levels[level])
                 at = React(row, at);
+            if (level == 4)
+                TwoFingers();
             Do("click GameMenu.OnNextPress");
         }
+    }
+
+    // One finger holds the old mouse, a second presses the dad; lifting the first ends the old mouse's press: she jumps.
+    static void TwoFingers()
+    {
+        Vector2 old = GameHost.ScreenPoint(GameHost.Find("MouseOld")), dad = GameHost.ScreenPoint(GameHost.Find("MouseDad"));
+        Wait(3f);
+        Host.Touch(old, TouchPhase.Began, 0);
+        Host.Frame();
+        Host.Touch(old, TouchPhase.Stationary, 0);
+        Host.Touch(dad, TouchPhase.Began, 1);
+        Host.Frame();
+        for (int i = 0; i < 20; i++)
+        {
+            Host.Touch(old, i < 19 ? TouchPhase.Stationary : TouchPhase.Ended, 0);
+            Host.Touch(dad, TouchPhase.Stationary, 1);
+            Host.Frame();
+        }
+        for (int i = 0; i < 10; i++)
+        {
+            Host.Touch(dad, TouchPhase.Stationary, 1);
+            Host.Frame();
+        }
+        Assert.Equal("Action1", State(GameHost.Find("MouseOld")));
+        Host.Touch(dad, TouchPhase.Ended, 1);
+        Host.Frame();
     }
 
     // Runs the row's action, watches its objects (3 s after a tap) and checks the evidence.

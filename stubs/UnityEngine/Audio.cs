@@ -144,6 +144,9 @@ namespace UnityEngine
 
         public string error { get; private set; }
 
+        // Nothing native is held here; the data is released with the object.
+        public void Dispose() { }
+
         // The clip of a WAV file, named after the file; a blank second when the file is missing or no WAV.
         public AudioClip GetAudioClip(bool threeD, bool stream)
         {
