@@ -463,12 +463,7 @@ public class SoundController : Singleton<SoundController> {
 
     void Start()
     {
-        if(mainMixer != null)
-        {
-            mainMixer.SetFloat("GUIVol", PlayerPrefs.GetFloat("GUIVol", 0));
-            mainMixer.SetFloat("AnimalVol", PlayerPrefs.GetFloat("AnimalVol", 0));
-            mainMixer.SetFloat("EnvVol", PlayerPrefs.GetFloat("EnvVol", -8));
-        }
+        TurnOnVolume();
     }
 
 	public void PlayClick()

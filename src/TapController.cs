@@ -18,7 +18,6 @@ public class TapController : Singleton<TapController> {
 	[SerializeField]
 	private Camera myCamera;
 
-	private Animal animal;
 	private Plane hPlane = new Plane(new Vector3(0, 0, -1), Vector3.zero);
 	
 	// Dict of touches
@@ -185,7 +184,7 @@ public class TapController : Singleton<TapController> {
 
 		if(g != null)
 		{
-			animal = g.GetComponent<Animal>();
+			Animal animal = g.GetComponent<Animal>();
 			if(animal == null && g.transform.parent != null)
 				animal = g.transform.parent.gameObject.GetComponent<Animal>();
 
