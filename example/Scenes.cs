@@ -47,6 +47,15 @@ public static partial class Scenes
         return System.Array.Find(animal.GetComponent<Animator>().runtimeAnimatorController.animationClips, c => c.name == name);
     }
 
+    // Keys as time, value pairs.
+    static AnimationCurve Curve(params float[] keys)
+    {
+        Keyframe[] frames = new Keyframe[keys.Length / 2];
+        for (int i = 0; i < frames.Length; i++)
+            frames[i] = new Keyframe(keys[2 * i], keys[2 * i + 1]);
+        return new AnimationCurve(frames);
+    }
+
     static partial void BuildLoading();
     static partial void BuildInit();
     static partial void BuildMenu();

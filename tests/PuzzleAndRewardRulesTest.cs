@@ -3,8 +3,8 @@ using System.Linq;
 using AppodealAds.Unity.Api;
 using Xunit;
 
-// The rules jobs 1-8 rest on: the puzzle spiral and scene locks, the parent check, the ad results, purchases.
-public class Rules1Test : GameTest
+// The rules the cards and their rewards rest on: the puzzle spiral and scene locks, the parent check, the ad results, purchases.
+public class PuzzleAndRewardRulesTest : GameTest
 {
     static PlayerInfo Player => PlayerInfo.Instance;
 

@@ -34,7 +34,7 @@ public static partial class Scenes
         TouchLocalController touch = Build.Add<TouchLocalController>(Build.Go("TouchLocal"));
         Pig pig = NewAnimal<Pig>("Pig", 0f, -0.5f, 0f, 3f, 2.2f,
             Build.S("Idle").Loop(),
-            Build.S("Action1", 1.5f).On(0.3f, "SpawnParticle").With(new Animals1.ExitTo { next = "Action1Freeze" }),
+            Build.S("Action1", 1.5f).On(0.3f, "SpawnParticle").With(new CowToMouse.ExitTo { next = "Action1Freeze" }),
             Build.S("Action1Freeze").Loop().NoParameter(),
             Build.S("Action2", 2f),
             Build.S("Action3", 2.5f).On(0.8f, "RunDirtParticle"),
@@ -42,7 +42,7 @@ public static partial class Scenes
         GameObject dirt = Build.Go("Dirt", pig.transform, 0.3f, -1f, -0.3f);
         dirt.SetActive(false);
         Build.Set(pig, "ps", dirt.AddComponent<ParticleSystem>(),
-            "myParticleSystem", Animals1.Bubbles("PigBubbles", pig.transform, -1.3f, 0.3f),
+            "myParticleSystem", CowToMouse.Bubbles("PigBubbles", pig.transform, -1.3f, 0.3f),
             "blowParticles", Build.Go("PigBubbleBlow", pig.transform).AddComponent<ParticleSystem>(),
             "touchLocalController", touch, "emmitRateRange", new Vector2(0f, 0.4f));
     }
@@ -52,8 +52,8 @@ public static partial class Scenes
         AnimalLevel("3_Crocodile", new Color(0.5f, 0.75f, 0.9f));
         TouchLocalController touch = Build.Add<TouchLocalController>(Build.Go("TouchLocal"));
         FishPool pool = Build.Add<FishPool>(Build.Go("FishPool"));
-        Water2D water = Animals1.Water<Water2D>("Water", 0f, -0.4f);
-        Build.Set(Animals1.Water<Water2DBack>("WaterBack", -7f, 0.5f), "frontWater", water, "shiftAgainstFrontWater", 0.15f);
+        Water2D water = CowToMouse.Water<Water2D>("Water", 0f, -0.4f);
+        Build.Set(CowToMouse.Water<Water2DBack>("WaterBack", -7f, 0.5f), "frontWater", water, "shiftAgainstFrontWater", 0.15f);
         Crocodile croc = NewAnimal<Crocodile>("Crocodile", -1.7f, -0.73f, 0f, 3f, 1f,
             Build.S("Idle").Loop(),
             Build.S("Action0", 3f).On(0.2f, "SpawnParticle"),
@@ -64,7 +64,7 @@ public static partial class Scenes
             Build.S("Idle").Loop(), Build.S("Action1", 1.5f), Build.S("Action2", 1.5f), Build.S("Action3", 2f));
         duck.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
         Build.Set(croc, "blowParticles", Build.Go("CrocBubbleBlow", croc.transform).AddComponent<ParticleSystem>(),
-            "myParticleSystem", Animals1.Bubbles("CrocBubbles", croc.transform, -1.2f, 0.3f),
+            "myParticleSystem", CowToMouse.Bubbles("CrocBubbles", croc.transform, -1.2f, 0.3f),
             "touchLocalController", touch, "duck", duck, "waveSpot", new Water2D.WaveSpot(), "water2D", water,
             "fishPool", pool, "emmitRateRange", new Vector2(0f, 0.3f), "lockedClips", new[] { ClipOf(croc, "Action2") });
         Build.Set(duck, "crocodile", croc, "waveSpot", new Water2D.WaveSpot { limmit = 0.05f }, "water2D", water, "fishPool", pool);
@@ -126,13 +126,13 @@ public static partial class Scenes
         Type jumpType = typeof(MouseSmall).GetNestedType("JumpData", BindingFlags.NonPublic);
         Array jumps = Array.CreateInstance(jumpType, 2);
         Func<float, Vector3, object> jump = (turns, parts) => Build.Set(Activator.CreateInstance(jumpType, true),
-            "xPCurve", Animals1.Curve(0f, 0f, 1f, 1f), "xRCurve", Animals1.Curve(0f, 0f, 1f, turns), "vParts", parts);
+            "xPCurve", Curve(0f, 0f, 1f, 1f), "xRCurve", Curve(0f, 0f, 1f, turns), "vParts", parts);
         jumps.SetValue(jump(1f, new Vector3(0f, 0f, 1f)), 0);
         jumps.SetValue(jump(-1f, new Vector3(1f, 0f, 0f)), 1);
         Build.Set(small, "jumpBody", Build.Go("JumpBody", small.transform), "jumpsData", jumps);
         MouseOld old = NewAnimal<MouseOld>("MouseOld", -3.2f, -1f, 0f, 1.6f, 2f,
             Build.S("Idle").Loop(), Build.S("Action1", 1.2f), Build.S("useBlend").Loop().NoParameter());
-        Build.Set(old, "smallMouse", small, "childHTapHoldCurve", Animals1.Curve(0f, 0f, 1f, 0.3f), "childJumpCurve", Animals1.Curve(0f, 0f, 0.4f, 1.5f, 0.8f, 0f));
+        Build.Set(old, "smallMouse", small, "childHTapHoldCurve", Curve(0f, 0f, 1f, 0.3f), "childJumpCurve", Curve(0f, 0f, 0.4f, 1.5f, 0.8f, 0f));
         LineCurve path = Build.Add<LineCurve>(Build.Go("SonPath"), "speed", 0.03f, "points", new[] {
             new Vector3(-1f, -2.6f, 0f), new Vector3(1.5f, -2.4f, 0f), new Vector3(4f, -2.8f, 0f), new Vector3(1.5f, -3.1f, 0f), new Vector3(-1f, -2.6f, 0f) });
         Animal son = NewAnimal<Animal>("MouseBig", -1f, -2.6f, -0.3f, 1f, 0.8f,
@@ -143,7 +143,7 @@ public static partial class Scenes
         Build.Set(NewAnimal<MouseFamily>("MouseDad", 2f, 0.2f, 0f, 1.2f, 1.8f, Build.S("Idle").Loop(), Build.S("Action1", 2f)), "feoncy", mom);
     }
 
-    static class Animals1
+    static class CowToMouse
     {
         // The controller's exit transition: when the state's clip has played it goes on to 'next', not back to the first state.
         public sealed class ExitTo : StateMachineBehaviour
@@ -176,15 +176,6 @@ public static partial class Scenes
             GameObject go = Build.Go(name, null, x, -3.2f, z);
             Build.Mesh(go, Build.Mat(name, Build.Picture(name)));
             return Build.Add<T>(go, "width", 14f, "density", 28, "top", 2.4f);
-        }
-
-        // Keys as time, value pairs.
-        public static AnimationCurve Curve(params float[] keys)
-        {
-            Keyframe[] frames = new Keyframe[keys.Length / 2];
-            for (int i = 0; i < frames.Length; i++)
-                frames[i] = new Keyframe(keys[2 * i], keys[2 * i + 1]);
-            return new AnimationCurve(frames);
         }
     }
 }

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 9-16 of JOBS.md, each run from the start as a player would.
-public class Jobs9to16Test : GameTest
+// The free animal, the levels, the two mini games, saved progress, analytics and the ads schedule, each run from the start as a player would.
+public class PlayAndProgressTest : GameTest
 {
     static string State(GameObject go)
     {
@@ -35,7 +35,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job09_FreeAnimalOfThePeriod()
+    public void FreeAnimalOfThePeriod()
     {
         PlayerInfo info = PlayerInfo.Instance;
         int free = info.freeLevel;
@@ -88,7 +88,7 @@ public class Jobs9to16Test : GameTest
     };
 
     [Fact]
-    public void Job10_PlayEveryAnimal()
+    public void PlayEveryAnimal()
     {
         OpenLockedCard();
         UsePaidStore();
@@ -171,7 +171,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job11_LevelMenu()
+    public void LevelMenu()
     {
         Do("click MainMenuHelper.GoToCards", "wait 3", "click MainMenu.OnSelcetedLevelPress 0", "wait 3");
         Do("click GameMenu.SetDebugSoundSetText SoundSetText", "click GameMenu.SetForceOrdered OrderText", "click GameMenu.SetDebugSwitchSounds SFXText");
@@ -205,7 +205,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job12_PairsGame()
+    public void PairsGame()
     {
         Do("click MainMenuHelper.GoToPuzzleFindSame", "wait 2");
         Card[] cards = Object.FindObjectsOfType<Card>().OrderBy(c => c.name).ToArray();
@@ -242,7 +242,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job13_PuzzleGame()
+    public void PuzzleGame()
     {
         Do("click MainMenuHelper.GoToBuildPuzzleLevel", "wait 2");
         CardsPuzzle game = Find<CardsPuzzle>();
@@ -272,7 +272,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job14_ProgressKept()
+    public void ProgressKept()
     {
         PlayerInfo info = PlayerInfo.Instance;
         Do("click MainMenuHelper.GoToOptions", "wait 0.5");
@@ -306,7 +306,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job15_Analytics()
+    public void AnalyticsEventsAreSent()
     {
         int id = OpenLockedCard();
         string name = GameController.Instance.GetAnimalName(id);
@@ -333,7 +333,7 @@ public class Jobs9to16Test : GameTest
     }
 
     [Fact]
-    public void Job16_AdsSchedule()
+    public void AdsSchedule()
     {
         Assert.True(Logged("CacheRewardVideo : cache interstitial"));
         Assert.True(Appodeal.isLoaded(Appodeal.INTERSTITIAL) && Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));

@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The rules jobs 9-16 rest on: the ads caching policy and provider order, the lock on levels, the encrypted save.
-public class Rules2Test : GameTest
+// The rules the levels, the ads and the saved progress rest on: the ads caching policy and provider order, the lock on levels, the encrypted save.
+public class AdsLocksAndSaveRulesTest : GameTest
 {
     const string Interstitial = "CacheRewardVideo : cache interstitial", RewardedOnly = "CacheRewardVideo : cache rewarded only";
 

@@ -30,7 +30,7 @@ public static partial class Scenes
                 Build.S("Idle").Loop().On(0f, "SetCanBeHit", 1), Build.S("Action1"), Build.S("Action2", 2f),
                 Build.S("Action3").On(0f, "SetCanBeHit", 0).On(0.9f, "SetCanBeHit", 1));
             Build.Set(chicks[i], "meshName", "Chick", "lockedClips", new[] { ClipOf(chicks[i], "Action3") });
-            Build.Add<PressRelateJumpAnim>(chicks[i].gameObject, "jumpCurve", Animals2.Curve(0f, 0f, 0.1f, 1f, 0.2f, 0f));
+            Build.Add<PressRelateJumpAnim>(chicks[i].gameObject, "jumpCurve", Curve(0f, 0f, 0.1f, 1f, 0.2f, 0f));
         }
         Build.Set(chicks[0], "anotherChicken", chicks[1]);
         Build.Set(chicks[1], "anotherChicken", chicks[0]);
@@ -85,30 +85,30 @@ public static partial class Scenes
         Transform points = Build.Go("Points").transform;
         JumpKeyPoint[] jumps =
         {
-            Animals2.Point("JumpOutLeft", points, -8.5f, -1.2f, 0f, true),
-            Animals2.Point("Jump1", points, -4.2f, -2f, 0f),
-            Animals2.Point("Jump2", points, -1.8f, -1f, 0.1f),
-            Animals2.Point("Jump3", points, 0.8f, -2.2f, -0.1f),
-            Animals2.Point("Jump4", points, 3.4f, -1.2f, 0f),
-            Animals2.Point("JumpOutRight", points, 8.5f, -1.6f, 0f, true),
+            RabbitToFrog.Point("JumpOutLeft", points, -8.5f, -1.2f, 0f, true),
+            RabbitToFrog.Point("Jump1", points, -4.2f, -2f, 0f),
+            RabbitToFrog.Point("Jump2", points, -1.8f, -1f, 0.1f),
+            RabbitToFrog.Point("Jump3", points, 0.8f, -2.2f, -0.1f),
+            RabbitToFrog.Point("Jump4", points, 3.4f, -1.2f, 0f),
+            RabbitToFrog.Point("JumpOutRight", points, 8.5f, -1.6f, 0f, true),
         };
         Build.Set(jumps[2], "neigbors", new[] { jumps[3] });
         Build.Set(jumps[3], "neigbors", new[] { jumps[2] });
         JumpKeyPoint[] moves =
         {
-            Animals2.Point("Walk1", points, -4.5f, 1f, 0f),
-            Animals2.Point("Walk2", points, -1.5f, 1.4f, 0f),
-            Animals2.Point("Walk3", points, 1.5f, 1.1f, 0f),
-            Animals2.Point("Walk4", points, 4.5f, 1.5f, 0f),
+            RabbitToFrog.Point("Walk1", points, -4.5f, 1f, 0f),
+            RabbitToFrog.Point("Walk2", points, -1.5f, 1.4f, 0f),
+            RabbitToFrog.Point("Walk3", points, 1.5f, 1.1f, 0f),
+            RabbitToFrog.Point("Walk4", points, 4.5f, 1.5f, 0f),
         };
         Transform curves = Build.Go("Curves").transform;
         int[,] jumpPairs = { { 0, 1 }, { 1, 2 }, { 2, 3 }, { 3, 4 }, { 4, 5 }, { 1, 3 }, { 2, 4 } };
         BezierCurve[] jumpCurves = new BezierCurve[jumpPairs.GetLength(0)];
         for (int i = 0; i < jumpCurves.Length; i++)
-            jumpCurves[i] = Animals2.Curve<BezierCurve>(curves, jumps[jumpPairs[i, 0]], jumps[jumpPairs[i, 1]], 1.5f);
+            jumpCurves[i] = RabbitToFrog.Curve<BezierCurve>(curves, jumps[jumpPairs[i, 0]], jumps[jumpPairs[i, 1]], 1.5f);
         BezierCurve[] moveCurves = new BezierCurve[moves.Length - 1];
         for (int i = 0; i < moveCurves.Length; i++)
-            moveCurves[i] = Build.Set(Animals2.Curve<LineCurve>(curves, moves[i], moves[i + 1], 0.3f), "speed", 1.2f);
+            moveCurves[i] = Build.Set(RabbitToFrog.Curve<LineCurve>(curves, moves[i], moves[i + 1], 0.3f), "speed", 1.2f);
         Build.Add<JumpPoints>(Build.Go("JumpPoints"), "jumpPoints", jumps, "movePoints", moves, "curves", jumpCurves, "moveCurves", moveCurves);
         for (int i = 0; i < 2; i++)
         {
@@ -125,17 +125,8 @@ public static partial class Scenes
         Build.Add<MoveToPoints>(hedgehog.gameObject);
     }
 
-    static class Animals2
+    static class RabbitToFrog
     {
-        // Keys as time, value pairs.
-        public static AnimationCurve Curve(params float[] keys)
-        {
-            Keyframe[] frames = new Keyframe[keys.Length / 2];
-            for (int i = 0; i < frames.Length; i++)
-                frames[i] = new Keyframe(keys[2 * i], keys[2 * i + 1]);
-            return new AnimationCurve(frames);
-        }
-
         public static JumpKeyPoint Point(string name, Transform parent, float x, float y, float zShift, bool outOfScreen = false)
         {
             return Build.Add<JumpKeyPoint>(Build.Go(name, parent, x, y), "zShift", zShift, "isOutOfScreen", outOfScreen, "isScreenClamped", outOfScreen);

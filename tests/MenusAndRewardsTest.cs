@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 1-8 of JOBS.md, each played from the start as the program joins it.
-public class Jobs1to8Test : GameTest
+// Start, menus, the parent check, options, the cards and the ways to earn or buy pieces, each played from the start as the program joins it.
+public class MenusAndRewardsTest : GameTest
 {
     static float Mixer(string group)
     {
@@ -17,7 +17,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job1_StartOpensTheMainMenu()
+    public void StartOpensTheMainMenu()
     {
         Assert.True(Logged("start fist loading"));
         Assert.Equal(new[] { "0_Init", "0_Menu" }, Host.LoadedScenes());
@@ -34,7 +34,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job2_MovesBetweenMenusAndQuitsBehindTheParentCheck()
+    public void MovesBetweenMenusAndQuitsBehindTheParentCheck()
     {
         Do("click MainMenuHelper.GoToCards", "wait 2");
         Assert.Equal(MainMenuHelper.MENUTYPE.CARDS, Find<MainMenuHelper>().menuShow);
@@ -54,7 +54,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job3_RightSumPassesTheParentCheck()
+    public void RightSumPassesTheParentCheck()
     {
         Do("click MainMenuHelper.GoToOptions", "wait 1");
         Assert.NotNull(OpenPopUp("ParrentProtection"));
@@ -65,7 +65,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job4_OptionsApplyAndAreSavedOnClose()
+    public void OptionsApplyAndAreSavedOnClose()
     {
         Do("click MainMenuHelper.GoToOptions", "wait 1");
         AnswerParentCheck();
@@ -87,7 +87,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job5_CardsLayOutAndOpenLevelsOrPuzzles()
+    public void CardsLayOutAndOpenLevelsOrPuzzles()
     {
         Do("click MainMenuHelper.GoToCards", "wait 3");
         CardData[] cards = Object.FindObjectsOfType<CardData>();
@@ -115,7 +115,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job6_AnAdEarnsThreePiecesThenOne()
+    public void AnAdEarnsThreePiecesThenOne()
     {
         int id = OpenLockedCard();
         Do("click PuzzleRewardPopUp.OnPlus1Press", "wait 0.5");
@@ -140,7 +140,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job7_RateThenShareEarnPiecesWhenAwayLongEnough()
+    public void RateThenShareEarnPiecesWhenAwayLongEnough()
     {
         int id = OpenLockedCard();
         Do("click PuzzleRewardPopUp.OnSharePress");
@@ -172,7 +172,7 @@ public class Jobs1to8Test : GameTest
     }
 
     [Fact]
-    public void Job8_UnpaidLevelGoesBackAndRestoreReturnsToMain()
+    public void UnpaidLevelGoesBackAndRestoreReturnsToMain()
     {
         int id = OpenLockedCard();
         Do("click PuzzleRewardPopUp.OnPurchaseLevelPress");
