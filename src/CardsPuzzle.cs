@@ -81,9 +81,9 @@ public class CardsPuzzle : MonoBehaviour
             && isPuzzleCanTapped && isPuzzleCanTapped2
             && GUIController.Instance.eventSystem.enabled)
         {
-            Vector3 test = touchLocalController.GetTapOnPlane(Input.mousePosition, new Vector3(0, 0, -1), tapedCard.transform.position.z);
+            Vector3 tapPoint = touchLocalController.GetTapOnPlane(Input.mousePosition, new Vector3(0, 0, -1), tapedCard.transform.position.z);
             float distance;
-            PuzzlePart res = tapedCard.puzzleMenuHolder.FindClosest(test, out distance);
+            PuzzlePart res = tapedCard.puzzleMenuHolder.FindClosest(tapPoint, out distance);
             if (isFinishPuzzle && distance > 20)
             {
                 return;
@@ -151,39 +151,39 @@ public class CardsPuzzle : MonoBehaviour
         float deltaStep = 9.0f * Time.deltaTime;
         float deltaStep2 = 1.8f * Time.deltaTime;
 
-        foreach (KeyValuePair<CardData, CardsRemoveData> a in cards)
+        foreach (KeyValuePair<CardData, CardsRemoveData> pair in cards)
         {
-            var b = a.Key;
-            Vector3 pos = b.transform.position;
-            a.Value.h = Mathf.Lerp(a.Value.h, a.Value.isHide ? -10 : 0, deltaStep);
-            b.transform.position = new Vector3(Mathf.Lerp(pos.x, cardsSlideBorder * a.Value.side, deltaStep), Mathf.Lerp(pos.y, a.Value.h, deltaStep2), pos.z);
-            if (a.Value.isHide)
+            var card = pair.Key;
+            Vector3 pos = card.transform.position;
+            pair.Value.h = Mathf.Lerp(pair.Value.h, pair.Value.isHide ? -10 : 0, deltaStep);
+            card.transform.position = new Vector3(Mathf.Lerp(pos.x, cardsSlideBorder * pair.Value.side, deltaStep), Mathf.Lerp(pos.y, pair.Value.h, deltaStep2), pos.z);
+            if (pair.Value.isHide)
             {
-                b.transform.localScale = Vector3.Lerp(b.transform.localScale, Vector3.zero, deltaStep2);
-                b.background.material.color = new Color(1, 1, 1, Mathf.Lerp(b.background.material.color.a, 0, deltaStep));
+                card.transform.localScale = Vector3.Lerp(card.transform.localScale, Vector3.zero, deltaStep2);
+                card.background.material.color = new Color(1, 1, 1, Mathf.Lerp(card.background.material.color.a, 0, deltaStep));
 
-                if (Mathf.Abs(pos.x - cardsSlideBorder * a.Value.side) < 0.5f)
+                if (Mathf.Abs(pos.x - cardsSlideBorder * pair.Value.side) < 0.5f)
                 {
-                    trashCards.Add(b);
+                    trashCards.Add(card);
                 }
             }
             else
             {
-                b.background.material.color = new Color(1, 1, 1, Mathf.Lerp(b.background.material.color.a, 1, deltaStep));
-                if (b.background.material.color.a > 0.95f)
+                card.background.material.color = new Color(1, 1, 1, Mathf.Lerp(card.background.material.color.a, 1, deltaStep));
+                if (card.background.material.color.a > 0.95f)
                 {
-                    trashCards.Add(b);
+                    trashCards.Add(card);
                 }
             }
         }
 
-        foreach (CardData tmp in trashCards)
+        foreach (CardData card in trashCards)
         {
-            if (cards[tmp].isHide)
+            if (cards[card].isHide)
             {
-                Destroy(tmp.gameObject);
+                Destroy(card.gameObject);
             }
-            cards.Remove(tmp);
+            cards.Remove(card);
         }
         trashCards.Clear();
 
@@ -204,9 +204,9 @@ public class CardsPuzzle : MonoBehaviour
     {
         purchasedPuzzle = 0;
         tapedCard.puzzleMenuHolder.BuildPuzzle(new Vector2(puzzleDimm, puzzleDimm), 3, 0.3f - 0.6f);
-        foreach (var a in tapedCard.puzzleMenuHolder.puzzlePlacePos)
+        foreach (var pair in tapedCard.puzzleMenuHolder.puzzlePlacePos)
         {
-            a.Key.uncoverParticleSystemPrefab = uncoverParticleSystemPrefab;
+            pair.Key.uncoverParticleSystemPrefab = uncoverParticleSystemPrefab;
         }
         tapedCard.background.enabled = false;
         tapedCard.puzzleMenuHolder.transform.localScale = new Vector3(0.33f, 0.33f, 0.33f);
@@ -221,9 +221,9 @@ public class CardsPuzzle : MonoBehaviour
         emmitParticle = false;
         puzzlePlayBtn.gameObject.SetActive(true);
         tapedCard.SetMesh(false);
-        Texture a = tapedCard.background.material.mainTexture;
+        Texture texture = tapedCard.background.material.mainTexture;
         tapedCard.background.material = basicCardPuzzleMat;
-        tapedCard.background.material.mainTexture = a;
+        tapedCard.background.material.mainTexture = texture;
         cards[tapedCard] = new CardsRemoveData(1, 10, true);
         tapedCard = null;
         if (--sceneId < 0)
@@ -241,9 +241,9 @@ public class CardsPuzzle : MonoBehaviour
         emmitParticle = false;
         puzzlePlayBtn.gameObject.SetActive(true);
         tapedCard.SetMesh(false);
-        Texture a = tapedCard.background.material.mainTexture;
+        Texture texture = tapedCard.background.material.mainTexture;
         tapedCard.background.material = basicCardPuzzleMat;
-        tapedCard.background.material.mainTexture = a;
+        tapedCard.background.material.mainTexture = texture;
         cards[tapedCard] = new CardsRemoveData(-1, 10, true);
         tapedCard = null;
 
@@ -291,14 +291,14 @@ public class CardsPuzzle : MonoBehaviour
         isAlreadyTapped = true;
         bool ret = false;
         Vector2 position = touchLocalController.GetTapInSceneCoord();
-        foreach (Particle tmp in myParticleSystem.particles)
+        foreach (Particle particle in myParticleSystem.particles)
         {
-            Vector2 tmpPos = tmp.transform.position;
-            if (tmp.lifeTime > 0)
+            Vector2 particlePos = particle.transform.position;
+            if (particle.lifeTime > 0)
             {
-                if ((position - tmpPos).magnitude < 5.95f)
+                if ((position - particlePos).magnitude < 5.95f)
                 {
-                    tmp.lifeTime = 0;
+                    particle.lifeTime = 0;
                     ret = true;
                     break;
                 }
