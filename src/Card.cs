@@ -84,18 +84,18 @@ public class Card : MonoBehaviour
 		{
 			this.hideTime += Time.deltaTime;
 			Vector3 position = base.transform.position;
-			Vector3 v = Vector3.Lerp(position - new Vector3(0f, 0.15f, 1f), new Vector3(position.x, 2f, position.z), this.hideTime);
-			base.transform.position = Vector3.Lerp(position, v, this.hideTime);
+			Vector3 aim = Vector3.Lerp(position - new Vector3(0f, 0.15f, 1f), new Vector3(position.x, 2f, position.z), this.hideTime);
+			base.transform.position = Vector3.Lerp(position, aim, this.hideTime);
 			return;
 		}
 		if (this.isShowOnScene)
 		{
 			this.hideTime += Time.deltaTime;
-			Vector3 position2 = base.transform.position;
+			Vector3 position = base.transform.position;
 			// The aim slides from 0.15 below the resting place up to it within a third of a
 			// second, so the card dips slightly and then settles.
-			Vector3 v2 = Vector3.Lerp(this.endPosShifted, this.endPos, this.hideTime * 3f);
-			base.transform.position = Vector3.Lerp(position2, v2, this.hideTime);
+			Vector3 aim = Vector3.Lerp(this.endPosShifted, this.endPos, this.hideTime * 3f);
+			base.transform.position = Vector3.Lerp(position, aim, this.hideTime);
 		}
 	}
 

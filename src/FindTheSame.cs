@@ -58,7 +58,7 @@ public class FindTheSame : MonoBehaviour
 		List<int> freeCells = new List<int>();
 		for(var i=0;i<cardsInLine*2;i++)
 		{
-			Card newCard = (Card)Instantiate(cardHolderPrefab);
+			Card newCard = Instantiate(cardHolderPrefab);
 			newCard.name = "card"+i;
 			newCard.backSide.sprite = backSide;
 			newCard.transform.SetParent(cardsHolder.transform,false);

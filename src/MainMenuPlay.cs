@@ -17,7 +17,7 @@ public class MainMenuPlay : MonoBehaviour
     {
 		foreach( GameObject go in menuaAnims )
 		{
-			GameObject menuAnim = ( GameObject )Instantiate( go );
+			GameObject menuAnim = Instantiate( go );
 			menuAnim.transform.SetParent( this.transform, false );
 		}
     }
