@@ -47,8 +47,7 @@ public class GUIController : Singleton<GUIController>
 
     public BaseEventData BuildBaseEventData()
     {
-        BaseEventData cross = new BaseEventData(eventSystem);
-        return cross;
+        return new BaseEventData(eventSystem);
     }
 
     public void ShowMenu(AbstractMenu.MenuListID menuListID, bool hideOthers = true)

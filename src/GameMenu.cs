@@ -37,11 +37,11 @@ public class GameMenu : AbstractMenu
 
     IEnumerator ReloadAllSounds()
     {
-        SoundDebugEnabler[] ss = gameObject.GetComponentsInChildren<SoundDebugEnabler>();
-        foreach(SoundDebugEnabler s in ss)
+        SoundDebugEnabler[] enablers = gameObject.GetComponentsInChildren<SoundDebugEnabler>();
+        foreach(SoundDebugEnabler enabler in enablers)
         {
-            if(s.GetComponent<Button>() != null)
-                s.GetComponent<Button>().interactable = false;
+            if(enabler.GetComponent<Button>() != null)
+                enabler.GetComponent<Button>().interactable = false;
         }
 
         SoundController.Instance.ReloadXML(null);
@@ -49,10 +49,10 @@ public class GameMenu : AbstractMenu
         SoundController.Instance.ReloadAllSoundsFromDisk();
         yield return new WaitForSeconds(1.0f);
 
-        foreach (SoundDebugEnabler s in ss)
+        foreach (SoundDebugEnabler enabler in enablers)
         {
-            if (s.GetComponent<Button>() != null)
-                s.GetComponent<Button>().interactable = true;
+            if (enabler.GetComponent<Button>() != null)
+                enabler.GetComponent<Button>().interactable = true;
         }
     }
 

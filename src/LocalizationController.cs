@@ -18,11 +18,11 @@ public class LocalizationController : Singleton<LocalizationController>
     // Strings of the system language, English when that language has none: one "KEY=text" a line.
     public override void AfterInitInstance()
     {
-        TextAsset text = Resources.Load<TextAsset>("Localization/" + SystemLang);
-        if (text == null)
-            text = Resources.Load<TextAsset>("Localization/English");
+        TextAsset asset = Resources.Load<TextAsset>("Localization/" + SystemLang);
+        if (asset == null)
+            asset = Resources.Load<TextAsset>("Localization/English");
 
-        foreach (string line in text.text.Split('\n'))
+        foreach (string line in asset.text.Split('\n'))
         {
             int eq = line.IndexOf('=');
             if (eq > 0)

@@ -53,13 +53,13 @@ public class ParentProtectionPopUp : PopUp
 		{
 		case BoardType.NUMBER:
 			checkValue = Random.Range(1,9);
-			int newVal = Random.Range(1,10);
-			if(newVal == checkValue)
+			int firstTerm = Random.Range(1,10);
+			if(firstTerm == checkValue)
 			{
-				newVal++;
+				firstTerm++;
 			}
-			int newVal2 = checkValue - newVal;
-			checkText = newVal + (newVal2 >= 0 ? " + " : " - ")+Mathf.Abs(newVal2)+" =";
+			int secondTerm = checkValue - firstTerm;
+			checkText = firstTerm + (secondTerm >= 0 ? " + " : " - ")+Mathf.Abs(secondTerm)+" =";
 			hintTextField.text = checkText;
 			break;
 		case BoardType.COLOR:
