@@ -181,7 +181,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     /// Loaded callbacks minus show attempts, kept between 0 and 100; it lets
     /// ShowRewardVideoAppOdeal try a show even when no single type reports isLoaded.
     /// </summary>
-    int isAppOdealLoaded = 0;
+    int appOdealLoadedCount = 0;
 
     /// <summary>
     /// Delivers the result once, then clears the callback so a later event from the same show is
@@ -189,11 +189,11 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     /// the caller sees only true. The unmute pairs with the Mute in ShowRewardVideoAppOdeal, which
     /// happens only when a callback is stored.
     /// </summary>
-    void appODealcallbackCall(bool v)
+    void appODealcallbackCall(bool isWatched)
     {
         if (_rewardReturn != null)
         {
-            _rewardReturn(v);
+            _rewardReturn(isWatched);
             _rewardReturn = null;
 
             isAppODealOnScreen = false;
@@ -208,7 +208,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     public void onInterstitialLoaded()
     {
         print("Interstitial loaded");
-        isAppOdealLoaded++;
+        appOdealLoadedCount++;
     }
     public void onInterstitialFailedToLoad()
     {
@@ -241,7 +241,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     public void onRewardedVideoLoaded()
     {
         print("RewardedVideo loaded");
-        isAppOdealLoaded++;
+        appOdealLoadedCount++;
     }
     public void onRewardedVideoFailedToLoad()
     {
@@ -278,7 +278,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     public void onNonSkippableVideoLoaded()
     {
         print("NonSkippableVideo loaded");
-        isAppOdealLoaded++;
+        appOdealLoadedCount++;
     }
     public void onNonSkippableVideoFailedToLoad()
     {
@@ -328,8 +328,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     public void CacheRewardVideo()
     {
 
-        var rewardMode = 0;
-        rewardMode = appodealSessions <= 1 ? 1 : 0;
+        var rewardMode = appodealSessions <= 1 ? 1 : 0;
         if (appodealInterstCount <= rewardMode && appodealSessions < 5)
         {
             Appodeal.cache(Appodeal.INTERSTITIAL | Appodeal.REWARDED_VIDEO);
@@ -353,7 +352,7 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
 
     /// <summary>
     /// Tries non-skippable, then rewarded, then interstitial, taking the first type Appodeal
-    /// reports loaded; each attempt spends one from isAppOdealLoaded. The callback is stored before
+    /// reports loaded; each attempt spends one from appOdealLoadedCount. The callback is stored before
     /// show so that a close or finish from that show finds it.
     /// </summary>
     bool ShowRewardVideoAppOdeal(RewardReturn rewardReturn = null)
@@ -365,19 +364,19 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
         UnityEngine.Debug.Log("ShowRewardVideoAppOdeal");
         if (Appodeal.isLoaded(Appodeal.NON_SKIPPABLE_VIDEO))
         {
-            isAppOdealLoaded = Mathf.Clamp(isAppOdealLoaded -= 1, 0, 100);
+            appOdealLoadedCount = Mathf.Clamp(appOdealLoadedCount - 1, 0, 100);
             _rewardReturn = rewardReturn;
             isShow = Appodeal.show(Appodeal.NON_SKIPPABLE_VIDEO);
         }
         else if (Appodeal.isLoaded(Appodeal.REWARDED_VIDEO))
         {
-            isAppOdealLoaded = Mathf.Clamp(isAppOdealLoaded -= 1, 0, 100);
+            appOdealLoadedCount = Mathf.Clamp(appOdealLoadedCount - 1, 0, 100);
             _rewardReturn = rewardReturn;
             isShow = Appodeal.show(Appodeal.REWARDED_VIDEO);
         }
         else if (Appodeal.isLoaded(Appodeal.INTERSTITIAL))
         {
-            isAppOdealLoaded = Mathf.Clamp(isAppOdealLoaded -= 1, 0, 100);
+            appOdealLoadedCount = Mathf.Clamp(appOdealLoadedCount - 1, 0, 100);
             _rewardReturn = rewardReturn;
             isShow = Appodeal.show(Appodeal.INTERSTITIAL);
             // Only interstitials that actually showed count toward the caching limit in
@@ -386,11 +385,11 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
                 appodealInterstCount++;
 
         }
-        else if (isAppOdealLoaded > 0)
+        else if (appOdealLoadedCount > 0)
         {
             // Fallback when the counter says something loaded but no type reports isLoaded; the
             // combined show is tried.
-            isAppOdealLoaded = Mathf.Clamp(isAppOdealLoaded -= 1, 0, 100);
+            appOdealLoadedCount = Mathf.Clamp(appOdealLoadedCount - 1, 0, 100);
             _rewardReturn = rewardReturn;
             isShow = Appodeal.show(Appodeal.INTERSTITIAL | Appodeal.NON_SKIPPABLE_VIDEO);
         }
@@ -449,9 +448,9 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
 
         var showReward = false;
 
-        foreach (var v in rewardOrder)
+        foreach (var provider in rewardOrder)
         {
-            if (rewardVideoorderCallBacks[v](rewardReturn))
+            if (rewardVideoorderCallBacks[provider](rewardReturn))
             {
                 showReward = true;
                 break;
@@ -482,38 +481,38 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
     /// </summary>
     public override void AfterInitInstance()
     {
-        foreach (var v in rewardOrder)
+        foreach (var provider in rewardOrder)
         {
-            switch (v)
+            switch (provider)
             {
                 case "appodeal":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoAppOdeal);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoAppOdeal);
                         break;
                     }
                 case "chartboost":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoChartBoost);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoChartBoost);
                         break;
                     }
                 case "admob":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoAdMob);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoAdMob);
                         break;
                     }
                 case "unityads":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoUnityAds);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoUnityAds);
                         break;
                     }
                 case "supesonic":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoSuperSonic);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoSuperSonic);
                         break;
                     }
                 case "adcolony":
                     {
-                        rewardVideoorderCallBacks.Add(v, ShowRewardVideoAdColony);
+                        rewardVideoorderCallBacks.Add(provider, ShowRewardVideoAdColony);
                         break;
                     }
             }
@@ -548,9 +547,9 @@ public class CommercialController : Singleton<CommercialController>, IInterstiti
         rewardOrder = list;
 
         var str = string.Empty;
-        foreach (var v in rewardOrder)
+        foreach (var provider in rewardOrder)
         {
-            str += v + "; \n";
+            str += provider + "; \n";
         }
         UnityEngine.Debug.Log("debugOrder : " + str);
         return str;
