@@ -20,38 +20,31 @@ public class ElephanFlyMove : AdditionalAction
 		this.cow.elephans.Add(this.animal, this);
 		this.flyUpDownPeriod = UnityEngine.Random.Range(0f, 37.699112f);
 		this.flySpeed = UnityEngine.Random.Range(this.flySpeed - 0.15f, this.flySpeed + 0.15f);
-		ElephanFlyMove elephanFlyMove = this;
-		Vector3 vector;
-		Vector3 vector3;
 		Vector3 rndPointTo = this.GetRndPointTo();
-		vector = rndPointTo;
-		this.currentPoint = vector3 = vector;
-		elephanFlyMove.pointTo = vector3;
+		this.currentPoint = rndPointTo;
+		this.pointTo = rndPointTo;
 		// Picks a random size from 0.95 to 1.225 and a random sign for the z scale, so the flier
 		// starts facing either way; dstScale keeps that sign for turning.
-		float num = UnityEngine.Random.Range(0.95f, 1.225f);
-		this.tmpScale = new Vector3(num, num, num);
-		vector = this.tmpScale;
-		vector.z = ((UnityEngine.Random.Range(-1f, 1f) <= 0f) ? -1f : 1f);
-		base.transform.localScale = vector;
-		ElephanFlyMove elephanFlyMove2 = this;
-		ElephanFlyMove elephanFlyMove3 = this;
-		Vector3 localScale = base.transform.localScale;
-		elephanFlyMove3.nextDstScale = (elephanFlyMove2.dstScale = Mathf.Sign(localScale.z));
+		float size = UnityEngine.Random.Range(0.95f, 1.225f);
+		this.tmpScale = new Vector3(size, size, size);
+		Vector3 startScale = this.tmpScale;
+		startScale.z = ((UnityEngine.Random.Range(-1f, 1f) <= 0f) ? -1f : 1f);
+		base.transform.localScale = startScale;
+		this.nextDstScale = (this.dstScale = Mathf.Sign(base.transform.localScale.z));
 	}
 
 	public void TryToFlyAway(bool isHead)
 	{
-		Vector2 vector = (Vector2)base.transform.position;
-		float num = (!isHead) ? (vector - this.cow.tailPoint).magnitude : (vector - this.cow.headPoint).magnitude;
+		Vector2 away = base.transform.position;
+		float distance = (!isHead) ? (away - this.cow.tailPoint).magnitude : (away - this.cow.headPoint).magnitude;
 		// Only a flier within 0.7 of the head or 1.5 of the tail reacts. Its push of 0.05 shrinks
 		// by 0.94 each frame in Update, adding about 0.05 / 0.06 ≈ 0.83 to its path in all.
-		if (num < ((!isHead) ? 1.5f : 0.7f))
+		if (distance < ((!isHead) ? 1.5f : 0.7f))
 		{
-			Vector2 b = (!isHead) ? this.cow.tailPoint : this.cow.headPoint;
-			vector -= b;
-			vector.Normalize();
-			this.acceleration = vector * 0.05f;
+			Vector2 point = (!isHead) ? this.cow.tailPoint : this.cow.headPoint;
+			away -= point;
+			away.Normalize();
+			this.acceleration = away * 0.05f;
 			this.animal.EnableCollider();
 			this.RunAwayFromCow();
 		}
@@ -63,41 +56,41 @@ public class ElephanFlyMove : AdditionalAction
 		// x is picked on the side of zero opposite the flier, so it crosses over, and y is picked
 		// in a thin band at 1.1. Another flier's target closer than 0.35 pushes the pick 0.35 away
 		// from it, and the result is then clamped to ±1.85 in x and 1.1 to 1.35 in y.
-		Vector2 vector = new Vector2((position.x <= 0f) ? UnityEngine.Random.Range(0f, 1.55f) : UnityEngine.Random.Range(-1.55f, 0f), UnityEngine.Random.Range(1.1f, 1.11f));
+		Vector2 target = new Vector2((position.x <= 0f) ? UnityEngine.Random.Range(0f, 1.55f) : UnityEngine.Random.Range(-1.55f, 0f), UnityEngine.Random.Range(1.1f, 1.11f));
 		foreach (KeyValuePair<Animal, ElephanFlyMove> keyValuePair in this.cow.elephans)
 		{
 			if (keyValuePair.Key != this.animal)
 			{
-				Vector2 vector2 = keyValuePair.Value.pointTo;
-				Vector2 vector3 = vector - vector2;
-				float magnitude = vector3.magnitude;
+				Vector2 otherPointTo = keyValuePair.Value.pointTo;
+				Vector2 apart = target - otherPointTo;
+				float magnitude = apart.magnitude;
 				if (magnitude < 0.35f)
 				{
-					vector += vector3.normalized * 0.35f;
+					target += apart.normalized * 0.35f;
 				}
 			}
 		}
-		vector.x = Mathf.Clamp(vector.x, -1.85f, 1.85f);
-		vector.y = Mathf.Clamp(vector.y, 1.1f, 1.35f);
-		return new Vector3(vector.x, vector.y, position.z);
+		target.x = Mathf.Clamp(target.x, -1.85f, 1.85f);
+		target.y = Mathf.Clamp(target.y, 1.1f, 1.35f);
+		return new Vector3(target.x, target.y, position.z);
 	}
 
 	public void TryToBotherCow(bool isHead)
 	{
-		Vector3 a = default(Vector3);
+		Vector3 target;
 		// Spreads fliers evenly on a circle of radius 0.4: with 4 fliers, index 1 gives angle π/2,
 		// so that flier aims 0.4 above the chosen point.
-		float num = (float)this.index / (float)this.cow.elephans.Count;
-		float f = num * 2f * 3.1415927f;
+		float fraction = (float)this.index / this.cow.elephans.Count;
+		float angle = fraction * 2f * 3.1415927f;
 		if (isHead)
 		{
-			a = new Vector3(this.cow.headPoint.x + 0.4f * Mathf.Cos(f), this.cow.headPoint.y + 0.4f * Mathf.Sin(f), 0f);
+			target = new Vector3(this.cow.headPoint.x + 0.4f * Mathf.Cos(angle), this.cow.headPoint.y + 0.4f * Mathf.Sin(angle), 0f);
 		}
 		else
 		{
-			a = new Vector3(this.cow.tailPoint.x + 0.4f * Mathf.Cos(f), this.cow.tailPoint.y + 0.4f * Mathf.Sin(f), 0f);
+			target = new Vector3(this.cow.tailPoint.x + 0.4f * Mathf.Cos(angle), this.cow.tailPoint.y + 0.4f * Mathf.Sin(angle), 0f);
 		}
-		this.pointTo = a;
+		this.pointTo = target;
 		this.pointTo.z = base.transform.position.z;
 		this.PrepareForMove();
 	}
@@ -105,53 +98,53 @@ public class ElephanFlyMove : AdditionalAction
 	public void RunAwayFromCow()
 	{
 		Vector3 position = base.transform.position;
-		Vector2 vector = new Vector2(UnityEngine.Random.Range(-1.55f, 1.55f), UnityEngine.Random.Range(1.1f, 1.11f));
+		Vector2 target = new Vector2(UnityEngine.Random.Range(-1.55f, 1.55f), UnityEngine.Random.Range(1.1f, 1.11f));
 		foreach (KeyValuePair<Animal, ElephanFlyMove> keyValuePair in this.cow.elephans)
 		{
 			if (keyValuePair.Key != this.animal)
 			{
-				Vector2 vector2 = keyValuePair.Value.pointTo;
-				Vector2 vector3 = vector - vector2;
-				float magnitude = vector3.magnitude;
+				Vector2 otherPointTo = keyValuePair.Value.pointTo;
+				Vector2 apart = target - otherPointTo;
+				float magnitude = apart.magnitude;
 				if (magnitude < 0.35f)
 				{
-					vector += vector3.normalized * 0.35f;
+					target += apart.normalized * 0.35f;
 				}
 			}
 		}
-		vector.x = Mathf.Clamp(vector.x, -1.85f, 1.85f);
-		vector.y = Mathf.Clamp(vector.y, 1.1f, 1.35f);
-		this.pointTo = new Vector3(vector.x, vector.y, position.z);
+		target.x = Mathf.Clamp(target.x, -1.85f, 1.85f);
+		target.y = Mathf.Clamp(target.y, 1.1f, 1.35f);
+		this.pointTo = new Vector3(target.x, target.y, position.z);
 		this.PrepareForMove();
 	}
 
 	private void FixMoveTo()
 	{
-		Vector2 vector = this.pointTo;
+		Vector2 target = this.pointTo;
 		foreach (KeyValuePair<Animal, ElephanFlyMove> keyValuePair in this.cow.elephans)
 		{
 			if (keyValuePair.Key != this.animal)
 			{
-				Vector2 vector2 = keyValuePair.Value.pointTo;
-				Vector2 vector3 = vector - vector2;
-				float magnitude = vector3.magnitude;
+				Vector2 otherPointTo = keyValuePair.Value.pointTo;
+				Vector2 apart = target - otherPointTo;
+				float magnitude = apart.magnitude;
 				if (magnitude < 0.3f)
 				{
-					vector3.Normalize();
+					apart.Normalize();
 					// Two identical targets give a zero vector, which Normalize leaves at zero, so
 					// a random direction is used to still part them.
-					if (vector3.x == 0f && vector3.y == 0f)
+					if (apart.x == 0f && apart.y == 0f)
 					{
-						vector3.x = UnityEngine.Random.Range(-1f, 1f);
-						vector3.y = UnityEngine.Random.Range(-1f, 1f);
-						vector3.Normalize();
+						apart.x = UnityEngine.Random.Range(-1f, 1f);
+						apart.y = UnityEngine.Random.Range(-1f, 1f);
+						apart.Normalize();
 					}
-					vector += vector3 * 0.3f;
+					target += apart * 0.3f;
 				}
 			}
 		}
-		this.pointTo.x = vector.x;
-		this.pointTo.y = vector.y;
+		this.pointTo.x = target.x;
+		this.pointTo.y = target.y;
 	}
 
 	/// <summary>
@@ -221,31 +214,30 @@ public class ElephanFlyMove : AdditionalAction
 			this.acceleration.Set(0f, 0f);
 		}
 		this.flyUpDownPeriod += this.flySpeed * Time.deltaTime;
-		int num = this.tiks + 1;
-		this.tiks = num;
+		this.tiks++;
 		// Every 120 frames a new hover size from 0.075 to 0.15 is eased in. The x wave runs at
 		// 0.75 of the y frequency, which traces a loose loop.
-		if (num % 120 == 0)
+		if (this.tiks % 120 == 0)
 		{
 			this.rndNextFlyUpSize = UnityEngine.Random.Range(0.075f, 0.15f);
 		}
 		this.flyUpDownSize = Mathf.Lerp(this.flyUpDownSize, this.rndNextFlyUpSize, 0.01f * Time.deltaTime * 60f);
 		float y = this.flyUpDownSize * Mathf.Sin(this.flyUpDownPeriod);
 		float x = this.flyUpDownSize * Mathf.Sin(this.flyUpDownPeriod * 0.75f);
-		Vector3 vector = this.currentPoint;
-		vector.y += y;
-		vector.x += x;
-		base.transform.position = vector;
+		Vector3 shownPoint = this.currentPoint;
+		shownPoint.y += y;
+		shownPoint.x += x;
+		base.transform.position = shownPoint;
 		// Facing is 1 when heading right and -1 when heading left, and it stays unchanged when
 		// direct.x is zero. The z scale eases through zero toward that value and snaps once within
 		// 0.1, which shows as a turn.
-		float num2 = (this.direct.x >= 0f) ? ((this.direct.x <= 0f) ? this.dstScale : 1f) : -1f;
-		if (num2 != this.dstScale)
+		float facing = (this.direct.x >= 0f) ? ((this.direct.x <= 0f) ? this.dstScale : 1f) : -1f;
+		if (facing != this.dstScale)
 		{
-			this.dstScale = Mathf.Lerp(this.dstScale, num2, 0.3f * Time.deltaTime * 60f);
-			if (Mathf.Abs(this.dstScale - num2) < 0.1f)
+			this.dstScale = Mathf.Lerp(this.dstScale, facing, 0.3f * Time.deltaTime * 60f);
+			if (Mathf.Abs(this.dstScale - facing) < 0.1f)
 			{
-				this.dstScale = num2;
+				this.dstScale = facing;
 			}
 			base.transform.localScale = new Vector3(this.tmpScale.x, this.tmpScale.y, this.dstScale * Mathf.Abs(this.tmpScale.z));
 		}
@@ -260,10 +252,10 @@ public class ElephanFlyMove : AdditionalAction
 			{
 				this.currentPoint = Vector3.Lerp(this.currentPoint, this.pointTo, 0.1f * Time.deltaTime * 60f);
 			}
-			Vector2 vector2 = this.pointTo - this.currentPoint;
+			Vector2 gap = this.pointTo - this.currentPoint;
 			// Arrival means the heading now points past the target or the gap is under 0.01. The
 			// isMoving check makes landing and EndAction happen once per trip.
-			if (Vector3.Dot(this.direct, this.pointTo - this.currentPoint) < 0f || vector2.magnitude < 0.01f)
+			if (Vector3.Dot(this.direct, this.pointTo - this.currentPoint) < 0f || gap.magnitude < 0.01f)
 			{
 				if (this.isMoving)
 				{
