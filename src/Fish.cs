@@ -16,28 +16,22 @@ public class Fish : AdditionalAction
 		// this z plane, plus 0.3 and capped at 3.2. For example, a corner at 2.5 turns the range
 		// (-3, 3) into (-2.8, 2.8).
 		TapController instance = Singleton<TapController>.Instance;
-		Vector2 whrPoint = new Vector2((float)Screen.width, (float)Screen.height);
+		Vector2 whrPoint = new Vector2(Screen.width, Screen.height);
 		Vector3 planeNormal = new Vector3(0f, 0f, -1f);
-		Vector3 vector = base.transform.position;
-		Vector3 tapOnPlane = instance.GetTapOnPlane(whrPoint, planeNormal, vector.z);
+		Vector3 tapOnPlane = instance.GetTapOnPlane(whrPoint, planeNormal, base.transform.position.z);
 		tapOnPlane.x += 0.3f;
 		if (tapOnPlane.x > 3.2f)
 		{
 			tapOnPlane.x = 3.2f;
 		}
 		this.swimingWidhtRange = new Vector2(Mathf.Clamp(this.swimingWidhtRange.x, -tapOnPlane.x, this.swimingWidhtRange.y), Mathf.Clamp(this.swimingWidhtRange.y, this.swimingWidhtRange.x, tapOnPlane.x));
-		Fish fish = this;
-		Vector3 vector2;
-		vector2 = base.transform.position;
-		fish.currentPoint = (this.cachedDestinationPoint = vector2);
+		this.currentPoint = (this.cachedDestinationPoint = base.transform.position);
 		this.time = UnityEngine.Random.Range(0f, 360f);
 		this.GenDestinationPoint(false);
 		this.fishPool.AddFishToPool(this);
-		Fish fish2 = this;
-		Vector3 localScale = base.transform.localScale;
 		// A positive x scale gives prevDirect -1, so the first heading matches the sprite. The
 		// swim clip starts at a random point so the fish don't move in step.
-		fish2.prevDirect = -(int)Mathf.Sign(localScale.x);
+		this.prevDirect = -(int)Mathf.Sign(base.transform.localScale.x);
 		this.myAnimator.Play("Swim", 0, UnityEngine.Random.Range(0f, 1f));
 	}
 
@@ -66,7 +60,7 @@ public class Fish : AdditionalAction
 		// Takes a step of 0.35 to 0.5 in the current heading, using prevDirect when direct.x is
 		// zero. A step past either width limit is replaced by one in the other direction.
 		// Resetting actionTime restarts the turn-around delay in Update.
-		this.cachedDestinationPoint.x = this.currentPoint.x + UnityEngine.Random.Range(0.35f, 0.5f) * ((this.direct.x <= 0f) ? ((this.direct.x >= 0f) ? ((float)this.prevDirect) : -1f) : 1f);
+		this.cachedDestinationPoint.x = this.currentPoint.x + UnityEngine.Random.Range(0.35f, 0.5f) * ((this.direct.x <= 0f) ? ((this.direct.x >= 0f) ? this.prevDirect : -1f) : 1f);
 		this.cachedDestinationPoint.y = this.currentPoint.y + UnityEngine.Random.Range(-0.2f, 0.2f);
 		if (this.cachedDestinationPoint.x > this.swimingWidhtRange.y)
 		{
@@ -101,17 +95,17 @@ public class Fish : AdditionalAction
 
 	public void TryToScaredFish(Vector2 pos, float involveDst, float saveDst, bool ignoreY = false)
 	{
-		Vector2 vector = (Vector2)base.transform.position;
-		Vector2 vector2 = vector - pos;
+		Vector2 position = base.transform.position;
+		Vector2 offset = position - pos;
 		// With ignoreY, only horizontal distance counts, and an involveDst of -1 affects the fish
 		// at any distance.
-		float num = (!ignoreY) ? vector2.magnitude : Mathf.Abs(vector2.x);
-		vector2.x /= num;
-		vector2.y /= num;
-		if (num < involveDst || involveDst == -1f)
+		float distance = (!ignoreY) ? offset.magnitude : Mathf.Abs(offset.x);
+		offset.x /= distance;
+		offset.y /= distance;
+		if (distance < involveDst || involveDst == -1f)
 		{
-			float x = 0f;
-			if (pos.x > vector.x)
+			float x;
+			if (pos.x > position.x)
 			{
 				x = base.transform.position.x - saveDst;
 				this.prevDirect = 1;
@@ -143,15 +137,15 @@ public class Fish : AdditionalAction
 
 	private void OnTriggerEnter2D(Collider2D other)
 	{
-		Crocodile component = other.GetComponent<Crocodile>();
-		if (component != null)
+		Crocodile crocodile = other.GetComponent<Crocodile>();
+		if (crocodile != null)
 		{
-			component.SkareFish(this);
+			crocodile.SkareFish(this);
 		}
-		Duck component2 = other.GetComponent<Duck>();
-		if (component2 != null)
+		Duck duck = other.GetComponent<Duck>();
+		if (duck != null)
 		{
-			component2.SkareFish(this);
+			duck.SkareFish(this);
 		}
 	}
 
@@ -160,17 +154,17 @@ public class Fish : AdditionalAction
 		p.x = Mathf.Clamp(p.x, this.swimingWidhtRange.x, this.swimingWidhtRange.y);
 		// The height range is stored top first, so its y is the lower bound; the defaults keep y
 		// between -1.35 and -0.1.
-		float y = this.swimingHeightRange.y;
-		float min = this.swimingHeightRange.x;
-		p.y = Mathf.Clamp(p.y, y, min);
+		float min = this.swimingHeightRange.y;
+		float max = this.swimingHeightRange.x;
+		p.y = Mathf.Clamp(p.y, min, max);
 	}
 
 	private void ClampToBigBorder(ref Vector3 p)
 	{
 		p.x = Mathf.Clamp(p.x, this.swimingWidhtRange.x, this.swimingWidhtRange.y);
-		float y = this.swimingHeightRange.y;
-		float min = this.swimingHeightRange.x;
-		p.y = Mathf.Clamp(p.y, y, min);
+		float min = this.swimingHeightRange.y;
+		float max = this.swimingHeightRange.x;
+		p.y = Mathf.Clamp(p.y, min, max);
 	}
 
 	private void Update()
@@ -179,7 +173,7 @@ public class Fish : AdditionalAction
 		this.actionTime += Time.deltaTime;
 		this.speed = Mathf.Lerp(this.speed, this.speedlimmit, this.speedLerp * Time.deltaTime * 60f);
 		// The bob's amplitude grows with speed plus stress, so a scared fish sways more.
-		float d = (1f + 2f * (this.speed + this.stress)) * this.wavePower * Mathf.Sin(this.time);
+		float bob = (1f + 2f * (this.speed + this.stress)) * this.wavePower * Mathf.Sin(this.time);
 		this.currentPoint.x = this.currentPoint.x + this.speedMultiplier.x * this.direct.x * (this.speed + this.stress) * Time.deltaTime * 60f;
 		this.currentPoint.y = this.currentPoint.y + this.speedMultiplier.y * this.direct.y * (this.speed + this.stress) * Time.deltaTime * 60f;
 		this.myAnimator.SetFloat("speed", 1f + (this.speed + this.stress) * this.animSpeedFactorScale);
@@ -203,12 +197,12 @@ public class Fish : AdditionalAction
 			this.StressDownFish();
 		}
 		Vector3 position = this.currentPoint;
-		position.y += d;
+		position.y += bob;
 		base.transform.position = position;
-		Vector2 vector = this.cachedDestinationPoint - this.currentPoint;
+		Vector2 toDestination = this.cachedDestinationPoint - this.currentPoint;
 		// A new leg starts once the fish is within 0.1 horizontally. After actionBlockDelay it
 		// also starts once the target lies behind the heading.
-		if (Mathf.Abs(vector.x) <= 0.1f || (this.actionTime >= this.actionBlockDelay && Mathf.Sign(this.direct.x) != Mathf.Sign(vector.x)))
+		if (Mathf.Abs(toDestination.x) <= 0.1f || (this.actionTime >= this.actionBlockDelay && Mathf.Sign(this.direct.x) != Mathf.Sign(toDestination.x)))
 		{
 			this.GenDestinationPoint(false);
 		}
