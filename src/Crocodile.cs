@@ -127,12 +127,12 @@ public class Crocodile : Animal {
 
     public override bool StartAction()
     {
-        bool b = false;
+        bool result = false;
 
 		if (isBlockAnimByRunAway == true)
 			return false;
 
-        b = base.StartAction();
+        result = base.StartAction();
 
         fishPool.TryToScaredOtherFishes(GetColliderObjectPos(), scaredDst * 2f, saveDst * 3f, true);
 
@@ -141,7 +141,7 @@ public class Crocodile : Animal {
         {
             Invoke("DelayedAction3", delayDuckBackScared);
         }
-        return b;
+        return result;
     }
 
     void DelayedAction3()

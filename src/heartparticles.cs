@@ -28,9 +28,9 @@ public class heartparticles : MonoBehaviour {
     {
         bool isEnable = true;
 
-        foreach (Animal a in animals)
+        foreach (Animal animal in animals)
         {
-            if (!a.isAnimRunning(action))
+            if (!animal.isAnimRunning(action))
             {
                 isEnable = false;
                 break;
