@@ -81,7 +81,7 @@ public class ElephanFlyMove : AdditionalAction
 		// Spreads fliers evenly on a circle of radius 0.4: with 4 fliers, index 1 gives angle π/2,
 		// so that flier aims 0.4 above the chosen point.
 		float fraction = (float)this.index / this.cow.elephans.Count;
-		float angle = fraction * 2f * 3.1415927f;
+		float angle = fraction * 2f * Mathf.PI;
 		if (isHead)
 		{
 			target = new Vector3(this.cow.headPoint.x + 0.4f * Mathf.Cos(angle), this.cow.headPoint.y + 0.4f * Mathf.Sin(angle), 0f);
