@@ -124,10 +124,10 @@ public class TapController : Singleton<TapController> {
 			return;
 		}
 
-		bool isOverUI = UnityEngine.EventSystems.EventSystem.current == null ? true :
+		bool canTap = UnityEngine.EventSystems.EventSystem.current == null ? true :
 			Input.touches.Length > 0 && !UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touches[0].fingerId);
 
-            if (Singleton<GameController>.Instance.gameState != GameController.GameState.GAME_LOSE && isOverUI) {
+            if (Singleton<GameController>.Instance.gameState != GameController.GameState.GAME_LOSE && canTap) {
                 foreach (Touch touch in Input.touches)
                 {
                     TouchData touchData;
@@ -180,19 +180,19 @@ public class TapController : Singleton<TapController> {
 		touchData.firstSwipePos.y /= Screen.height;
 		touchData.currentSwipePos = touchData.firstSwipePos;
 
-		GameObject g = GetTappedGameObject(pos);
+		GameObject tappedObject = GetTappedGameObject(pos);
 
-		if(g != null)
+		if(tappedObject != null)
 		{
-			Animal animal = g.GetComponent<Animal>();
-			if(animal == null && g.transform.parent != null)
-				animal = g.transform.parent.gameObject.GetComponent<Animal>();
+			Animal animal = tappedObject.GetComponent<Animal>();
+			if(animal == null && tappedObject.transform.parent != null)
+				animal = tappedObject.transform.parent.gameObject.GetComponent<Animal>();
 
 			if(animal == null)
 			{
 				try
 				{
-					animal = g.transform.parent.parent.gameObject.GetComponent<Animal>();
+					animal = tappedObject.transform.parent.parent.gameObject.GetComponent<Animal>();
 				}
 				catch(System.Exception){}
 			}
@@ -204,14 +204,14 @@ public class TapController : Singleton<TapController> {
 			}
 			else
 			{
-				AdditionalAction ad = g.GetComponent<AdditionalAction>();
+				AdditionalAction ad = tappedObject.GetComponent<AdditionalAction>();
 				if(ad != null)
 				{
                     ad.StartAction();
 				}
-				else if(g.transform.parent != null)
+				else if(tappedObject.transform.parent != null)
 				{
-					ad = g.transform.parent.gameObject.GetComponent<AdditionalAction>();
+					ad = tappedObject.transform.parent.gameObject.GetComponent<AdditionalAction>();
 					if(ad != null)
 					{
                         ad.StartAction();
