@@ -332,11 +332,11 @@ public class SoundController : Singleton<SoundController> {
 						StartCoroutine("loadSound", s1);
 					}
 
-					foreach(var c in sound.Value.queueByAnim)
+					foreach(var queue in sound.Value.queueByAnim)
 					{
-						foreach(var oo in c)
+						foreach(var queuedSound in queue)
 						{
-							StartCoroutine("loadSound", oo);
+							StartCoroutine("loadSound", queuedSound);
 						}
 					}
 				}
@@ -372,8 +372,8 @@ public class SoundController : Singleton<SoundController> {
 	{
 		debugCount++;
 
-		string f = "file:///" + pathToSoundFolder + sInfo.myName + ".wav";
-		WWW www = new WWW(f);
+		string url = "file:///" + pathToSoundFolder + sInfo.myName + ".wav";
+		WWW www = new WWW(url);
 		yield return www;
 
 		if(www.error != null)
@@ -399,15 +399,15 @@ public class SoundController : Singleton<SoundController> {
 		SoundInfo soundInfo = null;
 		Dictionary<string, GroupSoundData.GroupAnimSoundData> transSound = null;
 		GroupSoundData grSound = null;
-		GroupSoundData.GroupAnimSoundData list = null;
+		GroupSoundData.GroupAnimSoundData animSounds = null;
 		if(soundsByAnimal.TryGetValue(animalName, out grSound))
 		{
 			transSound = grSound.sounds;
-			if(transSound.TryGetValue(animationName, out list))
+			if(transSound.TryGetValue(animationName, out animSounds))
 			{
-				if(list.soundsByAnim.Count > 0)
+				if(animSounds.soundsByAnim.Count > 0)
 				{
-					soundInfo = list.soundsByAnim[ Random.Range(0, list.soundsByAnim.Count) ];
+					soundInfo = animSounds.soundsByAnim[ Random.Range(0, animSounds.soundsByAnim.Count) ];
 				}
 			}
 		}
@@ -422,21 +422,21 @@ public class SoundController : Singleton<SoundController> {
 		SoundInfo soundInfo = null;
 		Dictionary<string, GroupSoundData.GroupAnimSoundData> transSound = null;
 		GroupSoundData grSound = null;
-		GroupSoundData.GroupAnimSoundData list = null;
+		GroupSoundData.GroupAnimSoundData animSounds = null;
 		if(soundsByAnimal.TryGetValue(animalName, out grSound))
 		{
 			transSound = grSound.sounds;
-			if(transSound.TryGetValue(animationName, out list))
+			if(transSound.TryGetValue(animationName, out animSounds))
 			{
-				queueDelay = list.queueDelay;
-				if(list.soundsByAnim.Count > 0)
+				queueDelay = animSounds.queueDelay;
+				if(animSounds.soundsByAnim.Count > 0)
 				{
-					soundInfo = list.soundsByAnim[ Random.Range(0, list.soundsByAnim.Count) ];
+					soundInfo = animSounds.soundsByAnim[ Random.Range(0, animSounds.soundsByAnim.Count) ];
 				}
 
-				for(int i = 0; i < list.queueByAnim.Count; i++)
+				for(int i = 0; i < animSounds.queueByAnim.Count; i++)
 				{
-					List<SoundInfo> queueList = list.queueByAnim[i];
+					List<SoundInfo> queueList = animSounds.queueByAnim[i];
 					SoundInfo soundQueue = queueList[ Random.Range(0, queueList.Count) ];
 					queueSound.Add(soundQueue);
 				}
@@ -576,16 +576,16 @@ public class SoundController : Singleton<SoundController> {
 	}
 
 	bool isMute = false;
-	float c1, c2, c3;
+	float savedGuiVol, savedAnimalVol, savedEnvVol;
 
 	public void Mute()
 	{
 		if(isMute) return;
 		isMute = true;
 
-		c1 = PlayerPrefs.GetFloat("GUIVol", 0);
-		c2 = PlayerPrefs.GetFloat("AnimalVol", 0);
-		c3 = PlayerPrefs.GetFloat("EnvVol", -8);
+		savedGuiVol = PlayerPrefs.GetFloat("GUIVol", 0);
+		savedAnimalVol = PlayerPrefs.GetFloat("AnimalVol", 0);
+		savedEnvVol = PlayerPrefs.GetFloat("EnvVol", -8);
 
 		mainMixer.SetFloat("GUIVol", -255);
 		mainMixer.SetFloat("AnimalVol", -255);
@@ -597,9 +597,9 @@ public class SoundController : Singleton<SoundController> {
 		if(!isMute) return;
 		isMute = false;
 
-		mainMixer.SetFloat("GUIVol", c1);
-		mainMixer.SetFloat("AnimalVol", c2);
-		mainMixer.SetFloat("EnvVol", c3);
+		mainMixer.SetFloat("GUIVol", savedGuiVol);
+		mainMixer.SetFloat("AnimalVol", savedAnimalVol);
+		mainMixer.SetFloat("EnvVol", savedEnvVol);
 	}
 
     void Update()
