@@ -266,7 +266,7 @@ public class DataSender : MonoBehaviour
         if (watermark != null)
         {
             // Copies the asset; the copy is what gets scaled and blended.
-            var watermNow = (Texture2D)Instantiate(watermark);
+            var watermNow = Instantiate(watermark);
 
 
             if (Screen.width > Screen.height)
@@ -274,7 +274,7 @@ public class DataSender : MonoBehaviour
                 // Scales to fit the screen, then to a fraction of that: 1/3.5 in landscape, 1/2.75
                 // in portrait. Example: a 1920x1080 screen and a 400x200 watermark give factor
                 // min(4.8, 5.4) = 4.8 and a size of 548x274.
-                float resizeFactorWatermark = Mathf.Min((float)Screen.width / (float)watermNow.width, (float)Screen.height / (float)watermNow.height);
+                float resizeFactorWatermark = Mathf.Min((float)Screen.width / watermNow.width, (float)Screen.height / watermNow.height);
                 TextureScale.Bilinear(
                     watermNow,
                     (int)(watermNow.width * resizeFactorWatermark / 3.5f),
@@ -282,7 +282,7 @@ public class DataSender : MonoBehaviour
             }
             else
             {
-                float resizeFactorWatermark = Mathf.Min((float)Screen.width / (float)watermNow.width, (float)Screen.height / (float)watermNow.height);
+                float resizeFactorWatermark = Mathf.Min((float)Screen.width / watermNow.width, (float)Screen.height / watermNow.height);
                 TextureScale.Bilinear(
                     watermNow,
                     (int)(watermNow.width * resizeFactorWatermark / 2.75f),
@@ -293,8 +293,8 @@ public class DataSender : MonoBehaviour
             // width plus 55, but pushed right until the mark touches the edge; y is capped so the
             // top stays on screen. Continuing the example: x = max(1015, 1372) = 1372 and y =
             // min(868, 806) = 806.
-            Vector2 watPos = new Vector2(Mathf.Max((float)screenShot.width / 2f + 55f, (float)screenShot.width - (float)watermNow.width),
-                Mathf.Min(1.1f * screenShot.height / 2f + watermNow.height, (float)screenShot.height - (float)watermNow.height));
+            Vector2 watPos = new Vector2(Mathf.Max(screenShot.width / 2f + 55f, (float)screenShot.width - watermNow.width),
+                Mathf.Min(1.1f * screenShot.height / 2f + watermNow.height, (float)screenShot.height - watermNow.height));
 
             for (int i = 0; i < watermNow.width; i++)
             {
