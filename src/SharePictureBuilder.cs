@@ -19,7 +19,7 @@ public class SharePictureBuilder : MonoBehaviour
 
 	void Awake()
 	{
-		List<Transform> tr= new List<Transform>(animalHolder.childCount);
+		List<Transform> unfixedAnimals= new List<Transform>(animalHolder.childCount);
 		foreach(Transform t in animalHolder)
 		{
 			bool isFixed = false;
@@ -33,7 +33,7 @@ public class SharePictureBuilder : MonoBehaviour
 			}
 			if(!isFixed)
 			{
-				tr.Add(t);
+				unfixedAnimals.Add(t);
 			}
 		}
 
@@ -47,11 +47,11 @@ public class SharePictureBuilder : MonoBehaviour
 		}
 		else
 		{
-			for(int i=0, count=Mathf.Min(mainAnimals,tr.Count);i<count;i++)
+			for(int i=0, count=Mathf.Min(mainAnimals,unfixedAnimals.Count);i<count;i++)
 			{
-				int next = UnityEngine.Random.Range(0,tr.Count);
-				tr[next].gameObject.SetActive(false);
-				tr.RemoveAt(next);
+				int next = UnityEngine.Random.Range(0,unfixedAnimals.Count);
+				unfixedAnimals[next].gameObject.SetActive(false);
+				unfixedAnimals.RemoveAt(next);
 			}
 		}
 	}
