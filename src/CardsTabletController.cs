@@ -125,11 +125,11 @@ public class CardsTabletController : MonoBehaviour
             if (cardLevel == (int)Singleton<PlayerInfo>.Instance.freeLevel)
             {
                 lastFreePuzzle = cardLevel;
-                cards[i] = (CardData)Instantiate(CardFreePrefab);
+                cards[i] = Instantiate(CardFreePrefab);
 
                 freeCard = cards[i];
             } else
-                cards[i] = (CardData)Instantiate(CardPrefab);
+                cards[i] = Instantiate(CardPrefab);
             cards[i].levelID = cardLevel;
 
 
@@ -159,8 +159,7 @@ public class CardsTabletController : MonoBehaviour
 
     public void CardPress(ref TapController.TouchData touchData, Vector2 pos)
     {
-        bool canPress = true;
-        if (!canPress || isZoomingIn || !canPressNextCard)
+        if (isZoomingIn || !canPressNextCard)
             return;
         Vector2 tapedPos = touchLocalController.GetScreenToSceneCoord(pos);
         float minDist = 179.0f;
@@ -316,7 +315,7 @@ public class CardsTabletController : MonoBehaviour
     void ShowShare()
     {
         int shareType = 0;
-        shareBuilder = (SharePictureBuilder)GameObject.Instantiate(sharePictureBuilders[Random.Range(0, sharePictureBuilders.Length)]);
+        shareBuilder = GameObject.Instantiate(sharePictureBuilders[Random.Range(0, sharePictureBuilders.Length)]);
         Singleton<PlayerInfo>.Instance.isParentUnlocked = true;
         if (Singleton<PlayerInfo>.Instance.canRatePuzzle == (IntEnc)1)
         {
@@ -668,14 +667,14 @@ public class CardsTabletController : MonoBehaviour
 
                 if (level == (int)Singleton<PlayerInfo>.Instance.freeLevel)
                 {
-                    cards[cardIdx] = (CardData)Instantiate(CardFreePrefab);
+                    cards[cardIdx] = Instantiate(CardFreePrefab);
 
                     freeCard = cards[cardIdx];
 
                     lastFreePuzzle = (int)Singleton<PlayerInfo>.Instance.freeLevel;
                 }
                 else
-                    cards[cardIdx] = (CardData)Instantiate(CardPrefab);
+                    cards[cardIdx] = Instantiate(CardPrefab);
                 cards[cardIdx].levelID = level;
 
 
