@@ -268,7 +268,7 @@ public class CardData : MonoBehaviour
                             continue;
                         }
 
-                        Mesh baseMesh = combine[j].mesh = meshFilters[i].sharedMesh;
+                        Mesh partMesh = combine[j].mesh = meshFilters[i].sharedMesh;
                         combine[j].transform = meshFilters[i].transform.localToWorldMatrix;
 
                         meshFilters[i].gameObject.SetActive(false);
@@ -281,7 +281,7 @@ public class CardData : MonoBehaviour
                             float saturation = mat.GetFloat("_Saturation") * .5f;
                             float contrast = mat.GetFloat("_Contrast") * .5f;
 
-                            Color[] cols = new Color[baseMesh.vertexCount];
+                            Color[] cols = new Color[partMesh.vertexCount];
                             for (int k = 0; k < cols.Length; ++k)
                                 cols[k] = new Color(brightness, saturation, contrast, 1);
 

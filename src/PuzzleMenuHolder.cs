@@ -100,15 +100,15 @@ public class PuzzleMenuHolder : MonoBehaviour {
 		for (int i = 0; i < puzzleGrid.Length; i++) {
 			puzzleGrid [i] = new PuzzlePart[(int)gridSize.y];
 		}
-		PuzzlePart.PuzzleSides ps = new PuzzlePart.PuzzleSides ();
+		PuzzlePart.PuzzleSides sides = new PuzzlePart.PuzzleSides ();
 		Vector3 center = new Vector3 ((gridSize.x - 1f) * dimMax / 2f, (gridSize.y - 1f) * dimMax / 2f, 0);
 		for (int x = 0; x < puzzleGrid.Length; x++) {
 			for (int y = 0; y < puzzleGrid [x].Length; y++) {
-				ps.left = x == 0 ? 0 : -puzzleGrid [x - 1] [y].puzzleSides.right;
-				ps.bottom = y == 0 ? 0 : -puzzleGrid [x] [y - 1].puzzleSides.up;
-				ps.right = x < puzzleGrid.Length - 1 ? 9 : 0;
-				ps.up = y < puzzleGrid [x].Length - 1 ? 9 : 0;
-				puzzleGrid [x] [y] = Singleton<PuzzleLevel>.Instance.GetPuzzle (ref ps, puzzleLevelID);
+				sides.left = x == 0 ? 0 : -puzzleGrid [x - 1] [y].puzzleSides.right;
+				sides.bottom = y == 0 ? 0 : -puzzleGrid [x] [y - 1].puzzleSides.up;
+				sides.right = x < puzzleGrid.Length - 1 ? 9 : 0;
+				sides.up = y < puzzleGrid [x].Length - 1 ? 9 : 0;
+				puzzleGrid [x] [y] = Singleton<PuzzleLevel>.Instance.GetPuzzle (ref sides, puzzleLevelID);
 				puzzleGrid [x] [y].transform.localPosition = new Vector3 (0f, 0f, 0f);
 				puzzleGrid [x] [y].CalculateUV (gridSize, new Vector2 (x, y), puzzlePartBorder);
 				puzzleGrid [x] [y].transform.localPosition = new Vector3 (x * dimMax, y * dimMax, puzzleZPos) - center;
@@ -123,9 +123,8 @@ public class PuzzleMenuHolder : MonoBehaviour {
 				puzzleGrid [x] [y].transform.SetParent (puzzles.transform, false);
 			}
 		}
-		int l = puzzleGrid.Length;
-		int found = (int)Mathf.Ceil(l / 2f - 1);
-		PuzzlePart mainPuzzle = puzzleGrid [found][(int)Mathf.Ceil(puzzleGrid [found].Length / 2f - 1)];
+		int middleX = (int)Mathf.Ceil(puzzleGrid.Length / 2f - 1);
+		PuzzlePart mainPuzzle = puzzleGrid [middleX][(int)Mathf.Ceil(puzzleGrid [middleX].Length / 2f - 1)];
 		foreach (KeyValuePair<PuzzlePart, Vector3> drop in puzzlePlacePos) { 
 			drop.Key.hocked = mainPuzzle;
 		}
