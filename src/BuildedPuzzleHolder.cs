@@ -64,8 +64,8 @@ public class BuildedPuzzleHolder : MonoBehaviour
         }
         float normWeight = 0.1f + Mathf.Max(0f, total - weight) / (total);
 
-        Vector2 vv = ((Vector2)hookedPos).normalized;
-        jerk = new Vector3(-jerkPower * vv.x, -jerkPower * vv.y, 0) * power;
+        Vector2 direction = ((Vector2)hookedPos).normalized;
+        jerk = new Vector3(-jerkPower * direction.x, -jerkPower * direction.y, 0) * power;
         jerk *= normWeight;
         angularV = UnityEngine.Random.Range(-1f, 1f) * angularJerkPower;
         angularV *= normWeight;

@@ -50,13 +50,13 @@ public class PuzzlePart : MonoBehaviour {
 
 	public virtual void CalculateUV (Vector2 gridSize, Vector2 gridPos, float border) {
 		MeshFilter mf = GetComponent<MeshFilter> ();
-		float d = 1f - (2f * border);
+		float innerSize = 1f - (2f * border);
 		Mesh mesh = mf.mesh;
 		Vector2[] uvs = mesh.uv;
-		Vector2 v3dif = new Vector2 (d / gridSize.x, d / gridSize.y);
-		Vector2 v1dif = new Vector2 (gridPos.x / gridSize.x, gridPos.y / gridSize.y);
+		Vector2 cellSize = new Vector2 (innerSize / gridSize.x, innerSize / gridSize.y);
+		Vector2 cellPos = new Vector2 (gridPos.x / gridSize.x, gridPos.y / gridSize.y);
 		for (int i = 0; i < uvs.Length; i++) {
-			uvs [i] = new Vector2 (border + (uvs [i].x * v3dif.x) + (v1dif.x * d), border + (uvs [i].y * v3dif.y) + (v1dif.y * d));
+			uvs [i] = new Vector2 (border + (uvs [i].x * cellSize.x) + (cellPos.x * innerSize), border + (uvs [i].y * cellSize.y) + (cellPos.y * innerSize));
 		}
 		mesh.uv = uvs;
 		mf.mesh = mesh;
@@ -92,9 +92,9 @@ public class PuzzlePart : MonoBehaviour {
 		shootFrom = transform.localPosition;
 		float dx = Random.Range (radius * 0.8f, radius * 1.2f);
 		Vector3 pos = transform.localPosition;
-		float dim = (float)Screen.width / Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		float atan = Mathf.Atan2 (pos.y, pos.x) + Random.Range (-0.2f, 0.2f);
-		shootTo = new Vector3 (dx * Mathf.Cos (atan) * dim, dx * Mathf.Sin (atan), transform.localPosition.z);
+		shootTo = new Vector3 (dx * Mathf.Cos (atan) * aspect, dx * Mathf.Sin (atan), transform.localPosition.z);
 		float scale = transform.localScale.y * 0.66f;
 
 		Vector3 borders = touchLocalController.GetTapOnPlane (new Vector2 (Screen.width, Screen.height), new Vector3 (0, 0, -1), transform.position.z);
