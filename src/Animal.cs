@@ -182,8 +182,7 @@ public class Animal : MonoBehaviour
         else
             isRunWithRelatedAnim = false;
 
-        var prevID = lastID;
-        var id = prevID;
+        var id = lastID;
         var hasAnim = true;
 
 		if (rndAnimOrder == true)
@@ -215,7 +214,7 @@ public class Animal : MonoBehaviour
             }
         }
 
-		bool currAnimIsIdle = clips.Length > 0 && clips[0].clip.name == animationCParameter[id].name;
+		bool currAnimIsChosen = clips.Length > 0 && clips[0].clip.name == animationCParameter[id].name;
 
         if (hasAnim == true)
         {
@@ -226,7 +225,7 @@ public class Animal : MonoBehaviour
 
 			if (useIdleAsAnimBlend)
 			{
-				if (isSameAnimation || currAnimIsIdle)
+				if (isSameAnimation || currAnimIsChosen)
 				{
 					//Idle animation use as falling between animations
 					myAnimator.SetTrigger(animationCParameter[0].nameHash);
@@ -359,8 +358,8 @@ public class Animal : MonoBehaviour
     /// <returns></returns>
     protected bool IsLocked(AnimationClip clip)
     {
-        AnimationClip a = null;
-        if (animLocked.TryGetValue(clip, out a))
+        AnimationClip lockedClip = null;
+        if (animLocked.TryGetValue(clip, out lockedClip))
         {
             return true;
         }
@@ -526,7 +525,7 @@ public class Animal : MonoBehaviour
 
     public virtual bool IsIdleRunning()
     {
-        var animRelated = myAnimator.GetCurrentAnimatorClipInfo(0);
+        var animCurrent = myAnimator.GetCurrentAnimatorClipInfo(0);
                
         var animNext = myAnimator.GetNextAnimatorClipInfo(0);
 
@@ -539,7 +538,7 @@ public class Animal : MonoBehaviour
         if (animNext.Length > 0)
             return false;
 
-        foreach (var i in animRelated)
+        foreach (var i in animCurrent)
             if (!i.clip.name.Contains("Idle"))
                 return false;
 
@@ -548,11 +547,11 @@ public class Animal : MonoBehaviour
 
     public bool isAnimRunning(string name)
     {
-        var animRelated = myAnimator.GetCurrentAnimatorClipInfo(0);
+        var animCurrent = myAnimator.GetCurrentAnimatorClipInfo(0);
 
         var animNext = myAnimator.GetNextAnimatorClipInfo(0);
 
-        foreach (var item in animRelated)
+        foreach (var item in animCurrent)
             if (item.clip.name == name)
                 return true;
 
