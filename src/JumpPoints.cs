@@ -159,9 +159,9 @@ public class JumpPoints : Singleton<JumpPoints>
 			jumpPoint.blockedCount = 0;
 		}
 
-		foreach (JumpKeyPoint jumpPoint in movePoints)
+		foreach (JumpKeyPoint movePoint in movePoints)
 		{
-			jumpPoint.blockedCount = 0;
+			movePoint.blockedCount = 0;
 		}
 	}
 
@@ -263,8 +263,8 @@ public class JumpPoints : Singleton<JumpPoints>
 			if (i == j)
 				continue;
 
-			JumpKeyPoint point2 = movePoints[j];
-			if(point2.blockedCount > 0)
+			JumpKeyPoint point = movePoints[j];
+			if(point.blockedCount > 0)
 				continue;
 
 			if (moveCurveRelate[i][j] != null)
@@ -290,9 +290,9 @@ public class JumpPoints : Singleton<JumpPoints>
 			jumpPoint.blockedCount = 0;
 		}
 		
-		foreach (JumpKeyPoint jumpPoint in movePoints)
+		foreach (JumpKeyPoint movePoint in movePoints)
 		{
-			jumpPoint.blockedCount = 0;
+			movePoint.blockedCount = 0;
 		}
 	}
 

@@ -122,11 +122,11 @@ public class JumpToPoint : AdditionalAction
 
             prevIndex = pointIndex;
             pointIndex = jumpToPointIndex;
-            var tmp = jumpTo;
+            var jumpFrom = jumpTo;
             jumpTo = Singleton<JumpPoints>.Instance.GetjumpPoint(pointIndex);
-            nextDstScale = (tmp.transform.position.x >= jumpTo.transform.position.x) ? 1 : -1;
+            nextDstScale = (jumpFrom.transform.position.x >= jumpTo.transform.position.x) ? 1 : -1;
 
-            lockedPoints.AddLast(tmp);
+            lockedPoints.AddLast(jumpFrom);
             lockedPoints.AddLast(jumpTo);
 
             foreach (JumpKeyPoint lockedPoint in lockedPoints)

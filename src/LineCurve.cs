@@ -56,7 +56,7 @@ public class LineCurve : BezierCurve
             Vector3 prev = prevP;
             prevP = transform.TransformPoint(points[i]);
             float dist = (prevP - prev).magnitude;
-            time += dist * 1f / speed;
+            time += dist / speed;
             xCurve.AddKey(time, prevP.x);
             yCurve.AddKey(time, prevP.y);
 

@@ -76,12 +76,12 @@ public class MoveToPoints : AdditionalAction
 
     void OnDisable()
     {
-        foreach (var points in lockedPoints)
+        foreach (var lockedPoint in lockedPoints)
         {
-            points.blockedCount = 0;
-            foreach (var neibs in points.neigbors)
+            lockedPoint.blockedCount = 0;
+            foreach (var neighb in lockedPoint.neigbors)
             {
-                neibs.blockedCount = 0;
+                neighb.blockedCount = 0;
             }
         }
     }
@@ -150,12 +150,12 @@ public class MoveToPoints : AdditionalAction
 
             prevIndex = pointIndex;
             pointIndex = jumpToPointIndex;
-            var tmp = jumpTo;
+            var jumpFrom = jumpTo;
             jumpTo = Singleton<JumpPoints>.Instance.GetmovePoint(pointIndex);
 
             jumpDuration = ((LineCurve)runCurve).time;
 
-            lockedPoints.AddLast(tmp);
+            lockedPoints.AddLast(jumpFrom);
             lockedPoints.AddLast(jumpTo);
 
             foreach (JumpKeyPoint lockedPoint in lockedPoints)
