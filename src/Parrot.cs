@@ -46,10 +46,10 @@ public class Parrot : Animal
         leftEye.transform.localScale = Vector3.one;
         lWPoint = lPoints[1];
         rWPoint = rPoints[1];
-        Vector3 v3 = new Vector3(rightEye.transform.localPosition.x, rWPoint.x, rWPoint.y);
-        rightEye.transform.localPosition = v3;
-        v3 = new Vector3(leftEye.transform.localPosition.x, lWPoint.x, lWPoint.y);
-        leftEye.transform.localPosition = v3;
+        Vector3 eyeTarget = new Vector3(rightEye.transform.localPosition.x, rWPoint.x, rWPoint.y);
+        rightEye.transform.localPosition = eyeTarget;
+        eyeTarget = new Vector3(leftEye.transform.localPosition.x, lWPoint.x, lWPoint.y);
+        leftEye.transform.localPosition = eyeTarget;
 
         Invoke("SetIdleWatchPoint", 3.0f);
 	}
@@ -69,10 +69,10 @@ public class Parrot : Animal
     }
 	
 	void Update () {
-        Vector3 v3 = new Vector3(rightEye.transform.localPosition.x, rWPoint.x, rWPoint.y);
-        rightEye.transform.localPosition = Vector3.Lerp(rightEye.transform.localPosition, v3, 0.1f);
-        v3 = new Vector3(leftEye.transform.localPosition.x, lWPoint.x, lWPoint.y);
-        leftEye.transform.localPosition = Vector3.Lerp(leftEye.transform.localPosition, v3, 0.1f);
+        Vector3 eyeTarget = new Vector3(rightEye.transform.localPosition.x, rWPoint.x, rWPoint.y);
+        rightEye.transform.localPosition = Vector3.Lerp(rightEye.transform.localPosition, eyeTarget, 0.1f);
+        eyeTarget = new Vector3(leftEye.transform.localPosition.x, lWPoint.x, lWPoint.y);
+        leftEye.transform.localPosition = Vector3.Lerp(leftEye.transform.localPosition, eyeTarget, 0.1f);
 
         for (int i = 0; i < eggsTimes.Length; i++)
         {
@@ -99,22 +99,22 @@ public class Parrot : Animal
             leftEye.transform.localScale = Vector3.Lerp(leftEye.transform.localScale, Vector3.one, 0.1f);
         }
 
-        Vector3 lwtlc = leftEye.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(leCenterTr.position);
-        Vector3 rwtlc = rightEye.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(reCenterTr.position);
-        ClampEye(new Vector3(lwtlc.y, lwtlc.z), leftEye.transform, lEyeArea);
-        ClampEye(new Vector3(rwtlc.y, rwtlc.z), rightEye.transform, rEyeArea);
+        Vector3 leftCenter = leftEye.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(leCenterTr.position);
+        Vector3 rightCenter = rightEye.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(reCenterTr.position);
+        ClampEye(new Vector3(leftCenter.y, leftCenter.z), leftEye.transform, lEyeArea);
+        ClampEye(new Vector3(rightCenter.y, rightCenter.z), rightEye.transform, rEyeArea);
     }
 
-    void ClampEye(Vector2 c, Transform eyeTransform, float cr) {
+    void ClampEye(Vector2 center, Transform eyeTransform, float areaRadius) {
 
-        Vector2 p = new Vector2(eyeTransform.transform.localPosition.y,  eyeTransform.transform.localPosition.z);
-        float r = eyeTransform.localScale.y * 0.045f;
+        Vector2 eyePos = new Vector2(eyeTransform.localPosition.y,  eyeTransform.localPosition.z);
+        float eyeRadius = eyeTransform.localScale.y * 0.045f;
 
-        Vector2 distV = p - c;
-        if (distV.magnitude + r > cr) {
+        Vector2 distV = eyePos - center;
+        if (distV.magnitude + eyeRadius > areaRadius) {
             Vector2 distVNormed = distV.normalized;
-            Vector2 fp = c + distVNormed * (cr - r);
-            eyeTransform.transform.localPosition = new Vector3(eyeTransform.transform.localPosition.x, fp.x, fp.y);
+            Vector2 clampedPos = center + distVNormed * (areaRadius - eyeRadius);
+            eyeTransform.localPosition = new Vector3(eyeTransform.localPosition.x, clampedPos.x, clampedPos.y);
         }
     }
 
@@ -144,21 +144,21 @@ public class Parrot : Animal
 
     void SetIdleWatchPoint()
     {
-        bool allZero = false;
+        bool anyWatched = false;
         for (int i = 0; i < eggsTimes.Length; i++)
         {
             if (eggsTimes[i] > 0)
             {
-                allZero = true;
+                anyWatched = true;
                 break;
             }
         }
-        if (!allZero)
+        if (!anyWatched)
         {
             int rInx = Random.Range(0, lcenter.Length);
             if (rInx == lastRndInx)
             {
-                rInx = (rInx = rInx + 1) % lcenter.Length;
+                rInx = (rInx + 1) % lcenter.Length;
             }
             last_lWPoint = lcenter[rInx];
             last_rWPoint = rcenter[rInx % rcenter.Length];
