@@ -50,23 +50,21 @@ public class MouseBigSon : AdditionalAction
         if (startAction)
         {
             time += Time.deltaTime * speed;
-            transform.localScale = new Vector3((isCurveInverted ? -1 : 1) * (1), 1, 1);
+            transform.localScale = new Vector3(isCurveInverted ? -1 : 1, 1, 1);
             if (time >= lineCurve.time)
             {
                 EndAction();
             }
 
-            GameObject h = gameObject;
-            float ntime = time;
-            current_np = lineCurve.GetPoint(isCurveInverted ? lineCurve.time - ntime : ntime);
+            current_np = lineCurve.GetPoint(isCurveInverted ? lineCurve.time - time : time);
             Vector3 next_np = lineCurve.GetPoint(isCurveInverted ? lineCurve.time - (time + 0.1f * speed) : time + 0.1f * speed);
-            current_np.z = h.transform.position.z;
-            h.transform.position = Vector3.Lerp(h.transform.position, current_np, 0.3f);
+            current_np.z = transform.position.z;
+            transform.position = Vector3.Lerp(transform.position, current_np, 0.3f);
             Vector3 dir = next_np - prev_np;
             float rot = (!isCurveInverted ? 0 : -180) + Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
             rot = (rot + 360.0f) % 360.0f;
             qToTmp = Quaternion.Euler(new Vector3(0, 0, rot));
-            h.transform.rotation = Quaternion.Slerp(h.transform.rotation, qToTmp, 0.2f);
+            transform.rotation = Quaternion.Slerp(transform.rotation, qToTmp, 0.2f);
             prev_np = current_np;
         }
         else
