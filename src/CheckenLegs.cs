@@ -58,8 +58,8 @@ public class CheckenLegs : Animal
             chicken.RunAnimation("Action3");
             if (!chicken.IsIdleRunning())
             {
-                var an = chicken.GetComponent<Animator>();
-                an.SetTrigger("Idle");
+                var animator = chicken.GetComponent<Animator>();
+                animator.SetTrigger("Idle");
             }
 
         }
@@ -72,8 +72,7 @@ public class CheckenLegs : Animal
 
     protected override bool IsCanRelatedRun(string animName)
     {
-        bool res = true;
-        return res;
+        return true;
     }
 
     void EndStep()
@@ -110,11 +109,11 @@ public class CheckenLegs : Animal
             return;
 
         time += Time.deltaTime;
-        var v = moveTo - transform.position;
-        v.Normalize();
-        var p = transform.position + speed * v * Time.deltaTime;
-        p.z = transform.position.z;
-        transform.position = p;
+        var direction = moveTo - transform.position;
+        direction.Normalize();
+        var newPos = transform.position + speed * direction * Time.deltaTime;
+        newPos.z = transform.position.z;
+        transform.position = newPos;
 
         if ((moveTo - transform.position).magnitude < speed * 2 * Time.deltaTime)
             isMoveEnable = false;

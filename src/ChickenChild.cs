@@ -59,7 +59,7 @@ public class ChickenChild : Animal
 
     void HugDisable()
     {
-        isHugEnable = false; ;
+        isHugEnable = false;
     }
 
 
