@@ -31,8 +31,8 @@ public class Egg : Animal
         globUnUsedMat.Remove(rndMat);
 
         rndColor = new Color(UnityEngine.Random.Range(0.55f,0.85f), UnityEngine.Random.Range(0.55f,0.85f), UnityEngine.Random.Range(0.55f,0.85f), 1f);
-        Renderer[] rs = GetComponentsInChildren<Renderer>();
-        foreach (Renderer r in rs)
+        Renderer[] renderers = GetComponentsInChildren<Renderer>();
+        foreach (Renderer r in renderers)
         {
             if (r.material.mainTexture == baseBirdMat.mainTexture)
             {

@@ -40,9 +40,9 @@ public class LeafsAnim : MonoBehaviour
         time += Time.deltaTime;
         float power = Mathf.Sin(time);
         float dx = windPower * power;
-        Vector3 tmp1 = new Vector3(tmpScale.x + tmpScale.x * power * scalePower, tmpScale.y, tmpScale.z);
+        Vector3 scale = new Vector3(tmpScale.x + tmpScale.x * power * scalePower, tmpScale.y, tmpScale.z);
 
-        transform.localScale = tmp1;
+        transform.localScale = scale;
 
 
         if (UnityEngine.Random.Range(0, 50) == 0)

@@ -120,8 +120,8 @@ public class PressHoldAnim : AdditionalAction
     {
         if (prepareToJump)
         {
-            float p = holdMultiplierSpeed * (Time.realtimeSinceStartup - time);
-            normilizeTime = Mathf.Clamp(p / maxHoldTime, 0, 1);
+            float heldTime = holdMultiplierSpeed * (Time.realtimeSinceStartup - time);
+            normilizeTime = Mathf.Clamp(heldTime / maxHoldTime, 0, 1);
             myAnimator.SetFloat(holdBlendAnimBundle, normilizeTime);
         }
         else

@@ -44,15 +44,15 @@ public class PressRelateJumpAnim : AdditionalAction
 
             float h = baseH + shakePower * jumpCurve.Evaluate(shakeTime);
 
-            Vector3 tmp = transform.position;
-            tmp.y = h;
-            transform.position = tmp;
+            Vector3 pos = transform.position;
+            pos.y = h;
+            transform.position = pos;
         }
         else
         {
-            Vector3 tmp = transform.position;
-            tmp.y = Mathf.Lerp(tmp.y, baseH, 0.2f);
-            transform.position = tmp;
+            Vector3 pos = transform.position;
+            pos.y = Mathf.Lerp(pos.y, baseH, 0.2f);
+            transform.position = pos;
         }
     }
 }
